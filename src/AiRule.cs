@@ -1,0 +1,7 @@
+public abstract class AiRule {
+  public AiLevel minimumLevel;
+
+  protected AiRule(AiLevel minLevel = AiLevel.Easy) {
+    minimumLevel = minLevel;
+  }
+}

@@ -1,0 +1,8 @@
+using CalnoBex;
+
+/// <summary>
+/// Popup with no behaviour of its own beyond its window base.
+/// </summary>
+public class NoProfilePopup : SingletonUguiWindow<NoProfilePopup>
+{
+}

@@ -1,5 +1,4 @@
 using System;
-using TrixGame;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -24,7 +23,7 @@ public class KingdomSelectionView : BitStrap.Singleton<KingdomSelectionView>
         Hide();
     }
 
-    private void OnGameCreated(TrixGame.TrixEventHandler g)
+    private void OnGameCreated(TrixEventHandler g)
     {
         g.onKingdomChoice += VerifyAndShowWarning;
         g.onKingdomChosen += Hide;
@@ -37,7 +36,7 @@ public class KingdomSelectionView : BitStrap.Singleton<KingdomSelectionView>
     {
         var t = TrixGameView.Instance.PlayerToIndex(obj);
 
-        if (TrixGameView.Instance.players[t].playerType != TrixPlayerView.Type.Online)
+        if (TrixGameView.Instance.players[t].playerType != TrixPlayerView.Type.Remote)
             selectionWarningText.gameObject.SetActive(true);
     }
 

@@ -1,5 +1,4 @@
 using System.Linq;
-using TrixGame;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -9,7 +8,7 @@ public class PartnershipScoreboard : MonoBehaviour {
 	public Text[] playerFinalScores;
 	public Image[] winnerCircles;
 
-	public TrixGame.TrixGame game;
+	public TrixGame game;
 
 	void Update () {
 		for (int i = 0; i < 2; i++)

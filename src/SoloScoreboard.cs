@@ -1,4 +1,3 @@
-using TrixGame;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -9,7 +8,7 @@ public class SoloScoreboard : MonoBehaviour
     public Text[] playerFinalScores;
     public Image[] winnerCircles;
 
-    public TrixGame.TrixGame game;
+    public TrixGame game;
 
     private void Update()
     {

@@ -1,4 +1,3 @@
-using TrixGame;
 using UnityEngine;
 
 public class StartGamePopup : CalnoBex.UguiWindow

@@ -1,4 +1,3 @@
-using TrixGame;
 using UnityEngine;
 
 public class TrixScoreboard : BitStrap.Singleton<TrixScoreboard>
@@ -11,7 +10,7 @@ public class TrixScoreboard : BitStrap.Singleton<TrixScoreboard>
     public string closeTrigger;
 
     private GameObject panel;
-    private TrixGame.TrixGame game;
+    private TrixGame game;
 
     private bool state = false;
     private bool exitAfterHide;
@@ -32,14 +31,14 @@ public class TrixScoreboard : BitStrap.Singleton<TrixScoreboard>
     /// <summary>
     /// Both panels get the game, but only the one for the scoring type is activated.
     /// </summary>
-    private void OnGameCreated(TrixGame.TrixEventHandler g)
+    private void OnGameCreated(TrixEventHandler g)
     {
         game = g.game;
 
         soloPanel.game = game;
         partnershipPanel.game = game;
 
-        panel = game.scoreType == TrixGame.TrixGame.ScoringType.Solo
+        panel = game.scoreType == TrixGame.ScoringType.Solo
             ? soloPanel.gameObject
             : partnershipPanel.gameObject;
 

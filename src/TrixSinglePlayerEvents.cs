@@ -38,8 +38,8 @@ public class TrixSinglePlayerEvents : TrixEventHandler {
     onAnyGameEnded += ShowAd;
     onMainGameEnded += OnGameEnded;
 
-    tg.players[0].playerName = PlayerProfile.ActiveProfile.playerName;
-    tg.players[0].playerRawName = PlayerProfile.ActiveProfile.DisplayName;
+    tg.players[0].playerName = PlayerProfile.ActiveProfile.DisplayName;
+    tg.players[0].playerRawName = PlayerProfile.ActiveProfile.playerName;
 
   }
   
@@ -47,6 +47,7 @@ public class TrixSinglePlayerEvents : TrixEventHandler {
   {
     if (game.dealsCount % 4 == 0)
     {
+      InterstitialsController.Instance.SinglePlayerMiddle();
     }
   }
   

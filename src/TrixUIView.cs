@@ -51,7 +51,7 @@ public class TrixUIView : BitStrap.Singleton<TrixUIView>
             {
                 StartCoroutine(LoadGame());
             }
-            else if (TrixGameView.Instance.gameType == TrixGame.ScoringType.UnityDialog)
+            else if (TrixGameView.Instance.gameType == TrixGame.ScoringType.None)
             {
                 gameTypeSelectionPanel.SetActive(true);
             }

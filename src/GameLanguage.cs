@@ -1,0 +1,11 @@
+namespace Assets.Scripts.Profile
+{
+    /// <summary>
+    /// Names equal the language toggle names and the localization languages.
+    /// </summary>
+    public enum GameLanguage
+    {
+        English,
+        Arabic
+    }
+}

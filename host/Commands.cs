@@ -279,7 +279,7 @@ public static class Commands
         if (trix != null)
         {
             TrixGame game = trix.game;
-            if (game == null || !game.gameStarted)
+            if (game == null || !game.gameStarted || game.choosingGameType)
                 return string.Empty;
             if (game.currentGame == TrixGame.GameType.Complex)
             {

@@ -50,10 +50,12 @@ public static partial class Scenes
         var t = settings.transform;
 
         settings.languageToggle = Panel(t, "Language").AddComponent<ToggleGroup>();
+        Title(settings.languageToggle.transform, "Language");
         settings.englishToggle = Toggle(settings.languageToggle.transform, "English", settings.languageToggle, settings.OnLanguageChange);
         settings.arabicToggle = Toggle(settings.languageToggle.transform, "Arabic", settings.languageToggle, settings.OnLanguageChange);
 
         settings.soundToggle = Panel(t, "Sound").AddComponent<ToggleGroup>();
+        Title(settings.soundToggle.transform, "Sound");
         settings.audioOnToggle = Toggle(settings.soundToggle.transform, "On", settings.soundToggle, settings.OnSoundChange);
         settings.audioOffToggle = Toggle(settings.soundToggle.transform, "Off", settings.soundToggle, settings.OnSoundChange);
 
@@ -95,12 +97,12 @@ public static partial class Scenes
         Button(choice.transform, "FacebookClick", account.FacebookClick);
         Button(choice.transform, "Back", account.Back);
 
-        var guest = Window<UguiWindow>(pages, "Guest", account.internalManager);
+        var guest = Window<UguiWindow>(pages, "Guest", account.internalManager, false);
         account.guestNameInput = Input(guest.transform, "GuestName", s => account.SetName());
         Button(guest.transform, "Go", account.Go);
         Button(guest.transform, "Back", account.Back);
 
-        var facebook = Window<UguiWindow>(pages, "FacebookName", account.internalManager);
+        var facebook = Window<UguiWindow>(pages, "FacebookName", account.internalManager, false);
         account.facebookNameInput = Input(facebook.transform, "FacebookNameInput", s => account.SetName());
         Button(facebook.transform, "UseFacebookName", account.UseFacebookName);
         Button(facebook.transform, "Go", account.Go);
@@ -111,16 +113,17 @@ public static partial class Scenes
     {
         // StoreWindow reads its entries in Awake, so they are made first.
         var go = Panel(windows, "Store");
+        Title(go.transform, "Store");
         var entries = new List<ShopEntry>();
         foreach (var p in Products)
         {
             string id = p[0];
             var entryGo = Panel(go.transform, id);
             var price = Text(entryGo.transform, id + "Price", id);
-            price.gameObject.AddComponent<Localize>().SetTerm("STORE/" + id.ToUpperInvariant(), null);
+            price.gameObject.AddComponent<Localize>().mTerm = id;
             var entry = entryGo.AddComponent<ShopEntry>();
             entry.productId = id;
-            entry.boughtLocalizationTerm = "STORE/BOUGHT";
+            entry.boughtLocalizationTerm = "BOUGHT";
             entry.priceText = price;
             Button(entryGo.transform, "Buy" + id, entry.Buy);
             entry.restorePurchaseButton = Button(entryGo.transform, "Restore" + id, entry.Restore).gameObject;
@@ -129,7 +132,6 @@ public static partial class Scenes
         var store = go.AddComponent<StoreWindow>();
         store.entries = entries;
         manager.windows.Add(store);
-        Text(go.transform, "StoreTitle", "Store");
         Button(go.transform, "ReturnToMenu", store.ReturnToMenu);
     }
 }

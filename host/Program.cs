@@ -48,18 +48,33 @@ public static class Program
 
     /// <summary>
     /// Points the saved player data at DIR (PlayerPrefs and the backend's store), registers the
-    /// scene builders and loads the first scene. Scenes other than Bootstrap get the kept services
-    /// first, as if Bootstrap had run.
+    /// scene builders and loads the first scene. Another first scene than Bootstrap gets the kept
+    /// services first and loads once they have signed in, as if Bootstrap had run. A null DIR
+    /// keeps everything in memory (tests).
     /// </summary>
     public static void Start(string scene, string data)
     {
-        Directory.CreateDirectory(data);
-        UnityEngine.PlayerPrefs.FilePath = Path.Combine(data, "prefs.json");
-        BrainCloudWrapper.StorePath = Path.Combine(data, "backend.json");
+        if (data != null)
+            Directory.CreateDirectory(data);
+        UnityEngine.PlayerPrefs.FilePath = data == null ? null : Path.Combine(data, "prefs.json");
+        BrainCloudWrapper.StorePath = data == null ? null : Path.Combine(data, "backend.json");
 
         Scenes.Register();
-        if (scene != "Bootstrap")
-            UnityEngine.Engine.Build(() => Scenes.Services());
-        UnityEngine.Engine.LoadScene(scene);
+        if (scene == "Bootstrap")
+        {
+            UnityEngine.Engine.LoadScene(scene);
+            return;
+        }
+
+        UnityEngine.Engine.Build(Scenes.Services);
+        bool loaded = false;
+        BraincloudAuthenticator.Instance.onLoginComplete.Register(() =>
+        {
+            if (!loaded)
+            {
+                loaded = true;
+                UnityEngine.Engine.LoadScene(scene);
+            }
+        });
     }
 }

@@ -4,7 +4,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using BitStrap;
 using CalnoBex;
 using UnityEngine;
 using UnityEngine.UI;
@@ -216,18 +215,39 @@ public static partial class Scenes
     }
 
     /// <summary>
-    /// A window of type T under parent, registered to manager (null: a popup of its own). Closed
-    /// windows start inactive; the manager opens its first window.
+    /// A window of type T under parent, registered to manager (null: a popup of its own). Windows
+    /// are built active and hide after their first frame unless opened; the manager opens its
+    /// first window. Pages nested in another window start inactive (active = false): they would
+    /// not get that first frame.
     /// </summary>
-    public static T Window<T>(Transform parent, string name, WindowManager manager) where T : UguiWindow
+    public static T Window<T>(Transform parent, string name, WindowManager manager, bool active = true) where T : UguiWindow
     {
-        var go = Panel(parent, name);
+        var go = Panel(parent, name, active);
         var window = go.AddComponent<T>();
         if (manager != null)
             manager.windows.Add(window);
-        Text(go.transform, name + "Title", name);
+        Title(go.transform, name);
         return window;
     }
+
+    /// <summary>
+    /// A window's title: the term of that name in the term table when there is one (so it follows
+    /// the language), else the name.
+    /// </summary>
+    public static Text Title(Transform window, string name)
+    {
+        string term;
+        var title = Text(window, name + "Title", name);
+        if (TitleTerms.TryGetValue(name, out term))
+            title.gameObject.AddComponent<I2.Loc.Localize>().mTerm = term;
+        return title;
+    }
+
+    static readonly Dictionary<string, string> TitleTerms = new Dictionary<string, string>
+    {
+        { "MainMenu", "TRIX" }, { "PlayMenu", "PLAY" }, { "Settings", "SETTINGS" }, { "Profile", "PROFILE" },
+        { "NewAccount", "PROFILE" }, { "Store", "STORE" }, { "Language", "LANGUAGE" }, { "Sound", "SOUND" },
+    };
 
     /// <summary>A popup with a message and a button that closes it.</summary>
     public static T Popup<T>(Transform parent, string name, string message) where T : UguiWindow

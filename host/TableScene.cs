@@ -2,7 +2,6 @@
 // table: the game view with its event handler, the seats and their hands, the sub-game views, the
 // player frames, the top bar, the scoreboard and the popups between deals.
 using System.Collections.Generic;
-using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -172,7 +171,7 @@ public static partial class Scenes
     static void Kingdom(Transform root)
     {
         var kingdom = Add<KingdomSelectionView>(root, "Kingdom");
-        kingdom.selectionWarningText = Text(kingdom.transform, "KingdomWarning", "Choose a contract");
+        kingdom.selectionWarningText = Text(kingdom.transform, "KingdomWarning", "Choosing the contract");
         kingdom.selectionPanel = Panel(kingdom.transform, "KingdomPanel");
         Button(kingdom.selectionPanel.transform, "Trix", () => kingdom.SelectGameType((int)TrixGame.GameType.Trix));
         Button(kingdom.selectionPanel.transform, "Complex", () => kingdom.SelectGameType((int)TrixGame.GameType.Complex));

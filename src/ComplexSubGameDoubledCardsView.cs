@@ -56,9 +56,6 @@ public class ComplexSubGameDoubledCardsView : Singleton<ComplexSubGameDoubledCar
 
     IEnumerator MoveCardToDoubledSlot(TrixPlayer p, PlayableCard c, bool realPlay)
     {
-        if (!realPlay)
-            yield break;
-
         var view = Singleton<TrixGameView>.Instance.GetCardViewForModel(c);
         if (!doubledCards.ContainsKey(p))
             doubledCards[p] = new List<PlayableCardView>();

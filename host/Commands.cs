@@ -16,11 +16,21 @@ public class ScreenRow : MonoBehaviour
 {
 }
 
-public static class Commands
+/// <summary>
+/// Marks a panel an animator slides in and out (scoreboard, leaderboard, profile card, chat): it is
+/// on screen only while the animator's last trigger is the opening one.
+/// </summary>
+public class ShownByTrigger : MonoBehaviour
+{
+    public Animator animator;
+    public string openTrigger;
+}
+
+public static partial class Commands
 {
     /// <summary>
-    /// Command word to handler (the rest of the line, the output). What other players and services
-    /// do online (join, leave, rpc, chat, room, status) is added here with the online scenes.
+    /// Command word to handler (the rest of the line, the output). The online ones (what other
+    /// players and services do) are in OnlineCommands.cs, with their help lines.
     /// </summary>
     public static readonly Dictionary<string, Action<string, TextWriter>> Handlers = new Dictionary<string, Action<string, TextWriter>>
     {
@@ -31,6 +41,16 @@ public static class Commands
         { "wait", Wait },
         { "screen", Screen },
         { "facebook", Facebook },
+        { "player", Player },
+        { "join", Join },
+        { "leave", Leave },
+        { "rpc", Rpc },
+        { "room", Room },
+        { "chat", Chat },
+        { "pm", Pm },
+        { "status", Status },
+        { "sent", Sent },
+        { "help", ShowHelp },
     };
 
     /// <summary>Runs one command line; "#" lines and blank lines are skipped.</summary>
@@ -71,8 +91,8 @@ public static class Commands
     }
 
     /// <summary>
-    /// Active objects under the active roots, parents first, in hierarchy order; a closed
-    /// scoreboard is off screen.
+    /// Active objects under the active roots, parents first, in hierarchy order; what is under a
+    /// closed window or a panel slid out is off screen (Hidden).
     /// </summary>
     public static IEnumerable<GameObject> ActiveObjects()
     {
@@ -97,14 +117,41 @@ public static class Commands
 
     public static T Find<T>(string name) where T : Component
     {
-        return ActiveObjects().Where(go => go.name == name).Select(go => go.GetComponent<T>()).FirstOrDefault(c => c != null);
+        return Candidates<T>(name).FirstOrDefault();
+    }
+
+    /// <summary>
+    /// Shown components T on objects named NAME (a prefab copy's "(Clone)" left out), in screen order.
+    /// "TEXT/NAME" takes those nearest to a shown text TEXT (a room, a player): the one in that row.
+    /// </summary>
+    static List<T> Candidates<T>(string spec) where T : Component
+    {
+        int slash = spec.LastIndexOf('/');
+        string name = slash < 0 ? spec : spec.Substring(slash + 1);
+        var found = ActiveObjects().Where(go => Name(go) == name).Select(go => go.GetComponent<T>()).Where(c => c != null).ToList();
+        if (slash < 0)
+            return found;
+        string row = spec.Substring(0, slash);
+        var near = found.Select(c => new { c, d = RowDistance(c.transform, row) }).Where(x => x.d >= 0).ToList();
+        return near.Where(x => x.d == near.Min(y => y.d)).Select(x => x.c).ToList();
+    }
+
+    // How many parents up from t a shown text reads TEXT (or begins with "TEXT "); -1 when none.
+    static int RowDistance(Transform t, string text)
+    {
+        for (int d = 0; t != null; t = t.parent, d++)
+        {
+            if (Active(t).Select(g => g.GetComponent<Text>()).Any(x => x != null && x.text != null && (x.text == text || x.text.StartsWith(text + " "))))
+                return d;
+        }
+        return -1;
     }
 
     // ---------------------------------------------------------------- commands
 
     static void Click(string name, TextWriter output)
     {
-        var buttons = ActiveObjects().Where(go => go.name == name).Select(go => go.GetComponent<Button>()).Where(b => b != null).ToList();
+        var buttons = Candidates<Button>(name);
         var button = buttons.FirstOrDefault(b => b.interactable);
         if (button == null)
         {
@@ -327,7 +374,8 @@ public static class Commands
 
     /// <summary>
     /// Texts (name: text), toggles, input fields and buttons of t and below, when active. Card views
-    /// are shown as the hand and table instead; a closed scoreboard is not shown.
+    /// are shown as the hand and table instead; what is off screen (Hidden) is not shown. A row
+    /// (ScreenRow) prints on one line, its texts then its buttons.
     /// </summary>
     static void Print(Transform t, List<string> output)
     {
@@ -335,10 +383,13 @@ public static class Commands
         if (!go.activeSelf || go.GetComponent<PlayableCardView>() != null || Hidden(go))
             return;
 
+        string name = Name(go);
         if (go.GetComponent<ScreenRow>() != null)
         {
             var cells = Active(t).Select(g => g.GetComponent<Text>()).Where(x => x != null && !string.IsNullOrEmpty(x.text)).Select(x => Flat(x.text));
-            output.Add(go.name + ": " + string.Join(" ", cells));
+            var rowButtons = Active(t).Where(g => g.GetComponent<Button>() != null && g.GetComponent<Text>() == null)
+                .Select(g => "[" + Name(g) + (g.GetComponent<Button>().interactable ? "]" : " x]"));
+            output.Add(name + ": " + string.Join(" ", cells.Concat(rowButtons)));
             return;
         }
 
@@ -347,25 +398,35 @@ public static class Commands
         var input = go.GetComponent<InputField>();
         var text = go.GetComponent<Text>();
         if (input != null)
-            output.Add("input " + go.name + ": \"" + input.text + "\"");
+            output.Add("input " + name + ": \"" + input.text + "\"");
         else if (text != null && !string.IsNullOrEmpty(text.text))
-            output.Add(go.name + ": " + Flat(text.text));
+            output.Add(name + ": " + Flat(text.text));
         if (toggle != null)
-            output.Add("(" + go.name + (toggle.isOn ? "*)" : ")"));
+            output.Add("(" + name + (toggle.isOn ? "*)" : ")"));
         else if (button != null && go.GetComponent<PlayerFrame>() == null)
-            output.Add("[" + go.name + (button.interactable ? "]" : " x]"));
+            output.Add("[" + name + (button.interactable ? "]" : " x]"));
 
         for (int i = 0; i < t.childCount; i++)
             Print(t.GetChild(i), output);
     }
 
+    /// <summary>
+    /// Off screen: a closed window (CalnoBex) or a fully transparent CanvasGroup, or a panel slid
+    /// out, and everything under it.
+    /// </summary>
     static bool Hidden(GameObject go)
     {
-        var board = go.GetComponent<TrixScoreboard>();
-        if (board == null)
-            return false;
-        var animator = go.GetComponent<Animator>();
-        return animator == null || animator.lastTrigger != board.openTrigger;
+        var window = go.GetComponent<CalnoBex.UguiWindow>();
+        var group = go.GetComponent<CanvasGroup>();
+        var slide = go.GetComponent<ShownByTrigger>();
+        return (window != null && !window.state) || (group != null && group.alpha <= 0f)
+            || (slide != null && (slide.animator == null || slide.animator.lastTrigger != slide.openTrigger));
+    }
+
+    /// <summary>An object's name without the "(Clone)" a copy of a prefab gets.</summary>
+    public static string Name(GameObject go)
+    {
+        return go.name.Replace("(Clone)", "");
     }
 
     static string Flat(string s)

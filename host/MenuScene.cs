@@ -97,18 +97,19 @@ public static partial class Scenes
         Button(choice.transform, "FacebookClick", account.FacebookClick);
         Button(choice.transform, "Back", account.Back);
 
-        var guest = Window<UguiWindow>(pages, "Guest", account.internalManager, false);
+        var guest = Window<UguiWindow>(pages, "Guest", account.internalManager);
         account.guestNameInput = Input(guest.transform, "GuestName", s => account.SetName());
         Button(guest.transform, "Go", account.Go);
         Button(guest.transform, "Back", account.Back);
 
-        var facebook = Window<UguiWindow>(pages, "FacebookName", account.internalManager, false);
+        var facebook = Window<UguiWindow>(pages, "FacebookName", account.internalManager);
         account.facebookNameInput = Input(facebook.transform, "FacebookNameInput", s => account.SetName());
         Button(facebook.transform, "UseFacebookName", account.UseFacebookName);
         Button(facebook.transform, "Go", account.Go);
         Button(facebook.transform, "Back", account.Back);
     }
 
+    /// <summary>The store; without a manager (the Lobby's) it is a popup of its own.</summary>
     static void Store(Transform windows, WindowManager manager)
     {
         // StoreWindow reads its entries in Awake, so they are made first.
@@ -131,7 +132,8 @@ public static partial class Scenes
         }
         var store = go.AddComponent<StoreWindow>();
         store.entries = entries;
-        manager.windows.Add(store);
+        if (manager != null)
+            manager.windows.Add(store);
         Button(go.transform, "ReturnToMenu", store.ReturnToMenu);
     }
 }

@@ -17,10 +17,12 @@ public static class Program
                 scene = args[++i];
             else if (args[i] == "--data" && i + 1 < args.Length)
                 data = args[++i];
+            else if (args[i] == "--country" && i + 1 < args.Length)
+                BrainCloud.BrainCloudStore.CountryCode = args[++i];
             else if (args[i] == "--help" || args[i] == "-h")
             {
-                Console.WriteLine("usage: Host [script] [--scene NAME] [--data DIR]");
-                Console.WriteLine("commands: " + string.Join(", ", Commands.Handlers.Keys));
+                Console.WriteLine("usage: Host [script] [--scene NAME] [--data DIR] [--country CODE (the device's country)]");
+                Commands.Handlers["help"](string.Empty, Console.Out);
                 return 0;
             }
             else
@@ -59,6 +61,7 @@ public static class Program
         UnityEngine.PlayerPrefs.FilePath = data == null ? null : Path.Combine(data, "prefs.json");
         BrainCloudWrapper.StorePath = data == null ? null : Path.Combine(data, "backend.json");
 
+        Commands.ResetOnline();
         Scenes.Register();
         if (scene == "Bootstrap")
         {

@@ -12,7 +12,7 @@ using Object = UnityEngine.Object;
 public static partial class Scenes
 {
     /// <summary>
-    /// One builder a scene. Lobby and Multi (online play) are added here later.
+    /// One builder a scene.
     /// </summary>
     public static readonly Dictionary<string, Action> Builders = new Dictionary<string, Action>
     {
@@ -20,6 +20,8 @@ public static partial class Scenes
         { "Menu", Menu },
         { "Single", Single },
         { "Hearts", Hearts },
+        { "Lobby", Lobby },
+        { "Multi", Multi },
     };
 
     /// <summary>Store products: id, store SKU, sold in single player, the backend currencies it grants.</summary>
@@ -216,13 +218,12 @@ public static partial class Scenes
 
     /// <summary>
     /// A window of type T under parent, registered to manager (null: a popup of its own). Windows
-    /// are built active and hide after their first frame unless opened; the manager opens its
-    /// first window. Pages nested in another window start inactive (active = false): they would
-    /// not get that first frame.
+    /// are built active (nested ones too) and stay active; a closed one is hidden (see CalnoBex).
+    /// The manager opens its first window.
     /// </summary>
-    public static T Window<T>(Transform parent, string name, WindowManager manager, bool active = true) where T : UguiWindow
+    public static T Window<T>(Transform parent, string name, WindowManager manager) where T : UguiWindow
     {
-        var go = Panel(parent, name, active);
+        var go = Panel(parent, name);
         var window = go.AddComponent<T>();
         if (manager != null)
             manager.windows.Add(window);

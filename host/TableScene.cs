@@ -184,8 +184,9 @@ public static partial class Scenes
     {
         var board = Add<TrixScoreboard>(root, "Scoreboard");
         table.scoreboard = board;
-        board.gameObject.AddComponent<Animator>();
-        board.openTrigger = "Open";
+        var slide = board.gameObject.AddComponent<ShownByTrigger>();
+        slide.animator = board.gameObject.AddComponent<Animator>();
+        slide.openTrigger = board.openTrigger = "Open";
         board.closeTrigger = "Close";
 
         var solo = Add<SoloScoreboard>(board.transform, "SoloScoreboard");

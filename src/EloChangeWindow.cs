@@ -73,7 +73,7 @@ public class EloChangeWindow : BitStrap.Singleton<EloChangeWindow>
         foreach (EloChange change in changes)
         {
             lines.Add(string.Format("{0}: {1} -> {2} ({3:+0;-0;0})",
-                names[change.profileId], change.oldElo, change.newElo, change.newElo - change.oldElo));
+                names.ContainsKey(change.profileId) ? names[change.profileId] : change.profileId, change.oldElo, change.newElo, change.newElo - change.oldElo));
         }
 
         changesText.text = string.Join("\n", lines.ToArray());

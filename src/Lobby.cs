@@ -165,7 +165,7 @@ public class Lobby : Photon.PunBehaviour
         }
       }
     }
-    firstRoomUpdate = false;
+    firstRoomUpdate = !PhotonNetwork.insideLobby;
   }
 
   public override void OnJoinedLobby()

@@ -249,7 +249,6 @@ public class NetworkedPlayerController : Singleton<NetworkedPlayerController>
     private void RemoveFromSpot(string player, int spotIndex)
     {
         var index = TrixGameView.Instance.SpotToIndex(spotIndex);
-        this.waitingList.Add(new WaitingListEntry(player, spotIndex));
 
         Debug.Log(string.Format("{0} {1} {2}",
             spotIndex,

@@ -60,7 +60,7 @@ public class PartnerSelectionController : Singleton<PartnerSelectionController>,
 
     public void StartPartnerSelection()
     {
-        if (PhotonNetwork.isMasterClient)
+        if (PhotonNetwork.isMasterClient && this.counter == 0.0f)
         {
             this.photonView.RPC("StartSelectionRPC", PhotonTargets.All);
         }

@@ -1,19 +1,19 @@
-// Stand-in for the CalnoBex UI window library: windows that open, close and queue; a window shows by
-// SetActive(true) and hides by SetActive(false).
+// Stand-in for the CalnoBex UI window library: windows that open, close and queue. A window stays
+// active all the time (so its Update, Invokes and coroutines run while it is closed) and shows or
+// hides through a CanvasGroup on its object: alpha 1, interactable and blocksRaycasts when open
+// (`state` true); alpha 0 and neither when closed. Everything under a closed window is off screen.
 //
 // How a scene must build its windows (the host and tests):
 // - Build each window's GameObject ACTIVE, with its window component and fields set, inside the scene
 //   build (Engine.Build, as Engine.LoadScene does), so its Awake/OnEnable run once the fields are wired.
-// - When it wakes, a window runs Init() once (popups set their static _instance there) and is pinned as
-//   Singleton<its type>.Instance (SingletonUguiWindow<T>.instance reads the same), so lookups find it
-//   while hidden. A window not opened by then stays shown during its first frame, so its Start runs at
-//   scene load as in the original scenes (SettingsMenuWindow applies the saved language there), and
-//   hides itself (no OnClose) at the end of that frame: run one frame after a load before reading the
-//   screen.
+//   Windows nested in other windows are built the same way.
+// - When it wakes, a window hides unless opened already, runs Init() once (popups set their static
+//   _instance there) and is pinned as Singleton<its type>.Instance (SingletonUguiWindow<T>.instance
+//   reads the same), so lookups find it while closed. Its Start runs at scene load, as in the original
+//   scenes (SettingsMenuWindow applies the saved language there).
 // - Windows switched by a WindowManager go in that manager's `windows` list; the manager sets their
 //   `manager`, runs their Init, and opens windows[0] when it wakes. Popups need no manager.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
@@ -26,7 +26,6 @@ namespace CalnoBex
         public bool state;
 
         private bool initialized;
-        private bool enabledOnce;
 
         // Enqueue: the queued popup showing now and those waiting for it to close.
         private static UguiWindow queueShowing;
@@ -41,23 +40,14 @@ namespace CalnoBex
         private void OnEnable()
         {
             InitOnce();
-            if (!enabledOnce)
-            {
-                enabledOnce = true;
-                if (!state)
-                {
-                    StartCoroutine(HideUnlessOpened());
-                }
-            }
         }
 
-        private IEnumerator HideUnlessOpened()
+        private void Show(bool shown)
         {
-            yield return null;
-            if (!state)
-            {
-                gameObject.SetActive(false);
-            }
+            CanvasGroup group = GetComponent<CanvasGroup>() ?? gameObject.AddComponent<CanvasGroup>();
+            group.alpha = shown ? 1f : 0f;
+            group.interactable = shown;
+            group.blocksRaycasts = shown;
         }
 
         internal void InitOnce()
@@ -67,6 +57,10 @@ namespace CalnoBex
                 return;
             }
             initialized = true;
+            if (!state)
+            {
+                Show(false);
+            }
             typeof(BitStrap.Singleton<>).MakeGenericType(GetType())
                 .GetMethod("Pin", BindingFlags.NonPublic | BindingFlags.Static)
                 .Invoke(null, new object[] { this });
@@ -104,18 +98,19 @@ namespace CalnoBex
         {
             state = true;
             gameObject.SetActive(true);
+            Show(true);
             OnOpen();
         }
 
         /// <summary>
-        /// Hides the window; OnClose runs only if it was open. A manager's current window that closes
+        /// Hides the window (it stays active); OnClose runs only if it was open. A manager's current window that closes
         /// itself hands back to the window it replaced; a queued popup lets the next one show.
         /// </summary>
         public void Close()
         {
             bool wasOpen = state;
             state = false;
-            gameObject.SetActive(false);
+            Show(false);
             if (wasOpen)
             {
                 OnClose();

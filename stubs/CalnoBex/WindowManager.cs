@@ -1,6 +1,6 @@
 // Stand-in for the CalnoBex UI window library's WindowManager: keeps one current window among its
-// `windows`; opening another closes the current one (with OnClose). When it wakes it sets each
-// window's `manager`, runs their Init and opens windows[0].
+// `windows`; opening another closes the current one (with OnClose; it stays active but hidden, see
+// UguiWindow). When it wakes it sets each window's `manager`, runs their Init and opens windows[0].
 using System.Collections.Generic;
 using UnityEngine;
 

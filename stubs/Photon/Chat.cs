@@ -203,15 +203,16 @@ namespace ExitGames.Client.Photon.Chat
             return true;
         }
 
-        // Watches these users; each one whose status is known reports it at once.
+        // Watches these users; each one whose status is known reports it at once (watched ones too).
         public bool AddFriends(string[] friendsToAdd)
         {
             if (!CanChat || friendsToAdd == null)
             {
                 return false;
             }
-            foreach (string friend in friendsToAdd.Where(f => friends.Add(f)))
+            foreach (string friend in friendsToAdd.Distinct())
             {
+                friends.Add(friend);
                 int status;
                 if (ChatSim.statuses.TryGetValue(friend, out status))
                 {

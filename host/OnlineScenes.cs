@@ -22,8 +22,8 @@ public static partial class Scenes
         lobby.quickplayButton = Button(p, "Quickplay", lobby.Quickplay);
         lobby.quickplayButton.interactable = false;
         Button(p, "CreateRoom", lobby.CreateRoom);
-        // The previous room: joined again by name, as its button in the room list would.
-        lobby.previousGameButton = Button(p, "PreviousGame", () => PhotonNetwork.JoinRoom(global::Lobby.previousRoom)).gameObject;
+        // The previous room's marker: no method of the game joins it, so it only shows.
+        lobby.previousGameButton = Panel(p, "PreviousGame");
         lobby.profileButton = Button(p, "OpenProfile", lobby.OpenProfile).gameObject;
         Button(p, "OpenLeaderboard", lobby.OpenLeaderboard);
         Button(p, "Disconnect", lobby.Disconnect);

@@ -140,21 +140,6 @@ public static class PhotonSim
         return order.SelectMany(r => r.players).FirstOrDefault(p => p.name == name);
     }
 
-    // The connection is lost: OnConnectionFail(cause), then OnDisconnectedFromPhoton.
-    public static void LoseConnection(DisconnectCause cause)
-    {
-        PhotonNetwork.Post(() =>
-        {
-            if (PhotonNetwork.connectionState == ConnectionState.Disconnected)
-            {
-                return;
-            }
-            PhotonNetwork.Drop();
-            PhotonNetwork.Send("OnConnectionFail", cause);
-            PhotonNetwork.Send("OnDisconnectedFromPhoton");
-        });
-    }
-
     // Tests: forgets rooms, players, queued events, sent messages and the chat server.
     public static void Reset()
     {

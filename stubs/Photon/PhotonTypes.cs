@@ -30,7 +30,7 @@ namespace ExitGames.Client.Photon
 
     public enum DebugLevel
     {
-        OFF, ERROR, WARNING, INFO, ALL
+        WARNING = 2
     }
 }
 
@@ -41,7 +41,6 @@ public enum ConnectionState
 
 public enum DisconnectCause
 {
-    DisconnectByServerTimeout, DisconnectByClientTimeout, Exception
 }
 
 public enum PhotonTargets

@@ -11,8 +11,7 @@ namespace UnityEngine.Purchasing
 {
     public enum ProductType
     {
-        Consumable,
-        NonConsumable
+        NonConsumable = 1
     }
 
     public enum InitializationFailureReason
@@ -28,8 +27,7 @@ namespace UnityEngine.Purchasing
 
     public enum PurchaseProcessingResult
     {
-        Complete,
-        Pending
+        Complete
     }
 
     public static class GooglePlay
@@ -84,7 +82,6 @@ namespace UnityEngine.Purchasing
     {
         public string id;
         internal string storeSpecificId;
-        internal ProductType type;
     }
 
     public class Product
@@ -118,7 +115,7 @@ namespace UnityEngine.Purchasing
         {
             string storeId = storeIDs.Where(x => x.Key == GooglePlay.Name).Select(x => x.Value).FirstOrDefault();
             products.RemoveAll(p => p.id == id);
-            products.Add(new ProductDefinition { id = id, storeSpecificId = storeId ?? id, type = type });
+            products.Add(new ProductDefinition { id = id, storeSpecificId = storeId ?? id });
             return this;
         }
     }

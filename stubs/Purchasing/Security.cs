@@ -15,8 +15,6 @@ namespace UnityEngine.Purchasing.Security
 
     public interface IPurchaseReceipt
     {
-        string transactionID { get; }
-        string productID { get; }
     }
 
     public class GooglePlayReceipt : IPurchaseReceipt

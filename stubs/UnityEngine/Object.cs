@@ -79,10 +79,6 @@ namespace UnityEngine
         [NonSerialized] internal bool keepOnLoad;
         [NonSerialized] internal bool isPrefab;
 
-        public GameObject() : this("New Game Object")
-        {
-        }
-
         public GameObject(string name)
         {
             this.name = name;
@@ -298,11 +294,6 @@ namespace UnityEngine
             if (was != go.activeInHierarchy) Engine.ActiveChanged(go, !was);
         }
 
-        public int GetSiblingIndex()
-        {
-            return parentT == null ? 0 : parentT.children.IndexOf(this);
-        }
-
         public void SetSiblingIndex(int index)
         {
             if (parentT == null) return;
@@ -367,11 +358,8 @@ namespace UnityEngine
     // There is no network: every request completes at once with an error and a blank texture.
     public class WWW : IDisposable
     {
-        public readonly string url;
-
         public WWW(string url)
         {
-            this.url = url;
             error = "No network: cannot load " + url;
             texture = new Texture2D(2, 2);
             Debug.Log("WWW " + url + ": " + error);
@@ -379,7 +367,6 @@ namespace UnityEngine
 
         public string error { get; private set; }
         public Texture2D texture { get; private set; }
-        public bool isDone { get { return true; } }
 
         public void LoadImageIntoTexture(Texture2D tex)
         {

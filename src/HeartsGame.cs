@@ -124,7 +124,7 @@ public class HeartsGame : Game<PlayableCard, HeartsPlayer>
     /// Rejects a player who is not on turn or a card not in hand. Then it applies the rules in
     /// order: follow suit; on the first trick a player with no card of the led suit may not play
     /// points; the lead of the first trick must be the two of clubs; hearts may be led only once
-    /// they are broken.
+    /// they are broken. A hand that holds nothing else may play them.
     /// </summary>
     public override bool IsValidPlay(HeartsPlayer p, PlayableCard c)
     {
@@ -146,7 +146,7 @@ public class HeartsGame : Game<PlayableCard, HeartsPlayer>
                 // If it's the first lead, no points whatsoever
                 if (firstLead)
                 {
-                    return c.suit != PlayableCard.Suit.Hearts && c.ToString() != "QS";
+                    return (c.suit != PlayableCard.Suit.Hearts && c.ToString() != "QS") || p.hand.All(h => h.suit == PlayableCard.Suit.Hearts || h.ToString() == "QS");
                 }
 
                 // after first lead you can play anything
@@ -168,8 +168,8 @@ public class HeartsGame : Game<PlayableCard, HeartsPlayer>
             return true;
         }
 
-        // No hearts have been broken yet: not a valid play
-        return c.suit != PlayableCard.Suit.Hearts;
+        // No hearts have been broken yet: a heart is valid only from a hand of hearts
+        return c.suit != PlayableCard.Suit.Hearts || p.SuitCount(PlayableCard.Suit.Hearts) == p.hand.Count;
     }
 
     /// <summary>

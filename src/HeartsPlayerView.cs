@@ -90,10 +90,10 @@ public class HeartsPlayerView : MonoBehaviour
                 currentSelectedCard.model.visible = true;
                 HeartsGameView.instance.game.PlayCard(playerModel, currentSelectedCard.model);
                 handView.RemoveCard(currentSelectedCard);
+                canChooseCard = false;
             }
 
             currentSelectedCard = null;
-            canChooseCard = false;
         }
     }
 }

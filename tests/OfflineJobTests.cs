@@ -238,9 +238,23 @@ public class OfflineJobTests
         TestHost.Run("wait 1", "click BeginGame", "wait 3");
         var game = HeartsGameView.instance.game;
         Assert.Equal(52, game.players.Sum(p => p.hand.Count) + game.currentTrick.plays.Count);
+        var me = game.players[0];
+        bool refused = false;
         for (int i = 0; i < 400 && game.tricks.Count < 13; i++)
+        {
+            // Once: a card the rules refuse leaves the turn open, and a valid one is then played.
+            var bad = game.CurrentPlayer == me ? me.hand.FirstOrDefault(c => !game.IsValidPlay(me, c)) : null;
+            if (!refused && bad != null)
+            {
+                int held = me.hand.Count;
+                TestHost.Run("tap " + bad, "tap playable");
+                Assert.Equal(held - 1, me.hand.Count);
+                refused = true;
+            }
             TestHost.Run("tap playable", "wait 1");
+        }
         TestHost.Run("wait 4");
+        Assert.True(refused);
 
         Assert.Equal(13, game.tricks.Count);
         Assert.False(game.gameStarted);

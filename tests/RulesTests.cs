@@ -273,7 +273,7 @@ public class RulesTests
     }
 
     [Fact]
-    public void Hearts_FirstLead2C_NoPointsOnFirstTrick_HeartsLedOnlyOnceBroken()
+    public void Hearts_FirstLead2C_NoPointsOnFirstTrick_HeartsLedOnlyOnceBroken_UnlessTheHandHoldsNothingElse()
     {
         HeartsPlayer[] s;
         var game = HeartsDeal(out s,
@@ -315,6 +315,21 @@ public class RulesTests
         Assert.Same(s[2], game.CurrentPlayer);
         Assert.True(valid(s[2], "QH"));
         Assert.Equal(1, game.GetPlayerScore(s[2]));
+
+        // A hand of nothing but points may play them: on the first trick, and as a lead before
+        // hearts are broken.
+        game = HeartsDeal(out s, Clubs, "QS 2H 3H 4H 5H 6H 7H 8H 9H TH JH QH KH", Diamonds, "AH 2S 3S 4S 5S 6S 7S 8S 9S TS JS KS AS");
+        play(s[0], "2C");
+        Assert.True(valid(s[1], "QS"));
+        Assert.True(valid(s[1], "2H"));
+        game = HeartsDeal(out s, "2C 3C 4C 5C 6C 7C 8C 9C TC JC QC KC KH", Diamonds, Spades, "AC AH 2H 3H 4H 5H 6H 7H 8H 9H TH JH QH");
+        play(s[0], "2C");
+        play(s[1], "2D");
+        play(s[2], "2S");
+        play(s[3], "AC");
+        Assert.Same(s[3], game.CurrentPlayer);
+        Assert.False(game.brokeHearts);
+        Assert.True(valid(s[3], "2H"));
     }
 
     [Fact]

@@ -160,7 +160,7 @@ public class PlayerProfile
 
     public void UpdateSummaryData()
     {
-        PlayerSummaryData summary = new PlayerSummaryData { country = countryCode ?? string.Empty, elo = statistics.elo };
+        PlayerSummaryData summary = new PlayerSummaryData { country = countryCode ?? string.Empty };
         BrainCloudClient.Instance.PlayerStateService.UpdateSummaryFriendData(JsonWriter.Serialize(summary));
     }
 

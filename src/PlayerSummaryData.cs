@@ -8,6 +8,4 @@ public class PlayerSummaryData
     /// The profile's country code; empty when it has none.
     /// </summary>
     public string country;
-
-    public int elo;
 }

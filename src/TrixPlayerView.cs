@@ -360,11 +360,6 @@ public class TrixPlayerView : MonoBehaviour
         {
             aiThinking = false;
         }
-        else if (FindObjectOfType<MonteCarloComplexEngine>() == null && game.currentGame == TrixGame.GameType.Complex && game.scoreType == TrixGame.ScoringType.Solo)
-        {
-            // Solo Complex needs the scene's simulation engine
-            OnAiPlay(me, null);
-        }
         else
         {
             // The answer may come frames later (simulation) or be null

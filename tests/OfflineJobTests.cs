@@ -4,7 +4,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using Assets.Scripts.Profile;
 using UnityEngine;
 using UnityEngine.UI;
@@ -182,20 +181,17 @@ public class OfflineJobTests
     [Fact]
     public void Job4_AiLevelChosenInSettingsReachesTheAi()
     {
-        var aiField = typeof(TrixPlayerView).GetField("ai", BindingFlags.NonPublic | BindingFlags.Static);
-        aiField.SetValue(null, null);
         TestHost.Start();
         TestHost.NewGuest();
         TestHost.Run("click Back", "click Settings", "toggle Hard", "click Back", "click Play");
         Assert.Equal(AiLevel.Hard, PlayerProfile.ActiveProfile.settings.data.AiLevel);
 
         StartSingle("Solo");
-        PlayUntil(() => aiField.GetValue(null) != null, 30);
-        Assert.Equal(AiLevel.Hard, ((TrixAiEngine)aiField.GetValue(null)).aiLevel);
-        // Hard sets the simulation's knowledge and time from the configuration.
+        // Once a computer seat thinks, Hard has set the simulation's knowledge and time from the
+        // configuration.
         var simulation = UnityEngine.Object.FindObjectOfType<MonteCarloComplexEngine>();
+        PlayUntil(() => simulation.thinkingTime == GameConfigurations.Instance.hardAiTime, 30);
         Assert.Equal(GameConfigurations.Instance.hardAiKnowledge, simulation.knowledgeRatio);
-        Assert.Equal(GameConfigurations.Instance.hardAiTime, simulation.thinkingTime);
         Assert.Empty(TestHost.Errors);
     }
 

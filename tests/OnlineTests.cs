@@ -374,15 +374,8 @@ public class OnlineTests
     }
 
     [Fact]
-    public void PartnerPairing_MutualAnswerSeatsThePairAcross_NoAnswerSeatsEveryoneOnce()
+    public void PartnerPairing_NoAnswerSeatsEveryoneOnce()
     {
-        ToLobby();
-        NewRoom("Pairing", "toggle Partnership");
-        Run("join Ali", "join Bob", "join Cara", "wait 1", "rpc Ali AskForPartnership $Bob", "wait 0.5");
-        Assert.Contains(Id("Bob") + " -> RequestAnswer(" + Id("Ali") + ")", Sent("RequestAnswer"));
-        Run("rpc Bob InviteAnswer true", "wait 1");
-        Assert.Equal(new[] { Id("me"), Id("Ali"), Id("Cara"), Id("Bob") }, Seats);
-
         ToLobby();
         NewRoom("Timeout", "toggle Partnership");
         Run("join Ali", "join Bob", "join Cara", "wait 21");

@@ -1,7 +1,9 @@
 // Stand-in for the Arabic text fixer library: joins Arabic letters into their presentation forms by
 // position (isolated, final, initial, medial, and the lam-alef ligatures), then lays each line out
 // right to left for a left-to-right text box, with Latin words and numbers kept in reading order.
+// Text with no letter of the Arabic base block (U+0600-U+06FF) is already fixed: it comes back as it is.
 using System.Collections.Generic;
+using System.Linq;
 using System.Text;
 
 namespace ArabicSupport
@@ -40,7 +42,7 @@ namespace ArabicSupport
 
         public static string Fix(string text)
         {
-            if (string.IsNullOrEmpty(text))
+            if (string.IsNullOrEmpty(text) || !text.Any(c => c >= '\u0600' && c <= '\u06FF'))
             {
                 return text;
             }

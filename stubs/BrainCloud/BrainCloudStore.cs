@@ -109,7 +109,7 @@ namespace BrainCloud
             p.playerName = name;
             p.countryCode = country;
             p.statistics["elo"] = elo;
-            p.summaryFriendData = new JObject { { "country", country }, { "elo", elo } };
+            p.summaryFriendData = new JObject { { "country", country } };
             PostElo(p, elo);
             Save();
             return p.profileId;

@@ -1,6 +1,6 @@
 // Stand-in for the Facebook sign-in SDK: nobody is signed in until the host or a test sets a user
 // (FB.SetTestUser); a login then succeeds with that user's token, and the graph calls answer
-// "/me" with that user's fields and "/{id}/picture" with a blank texture.
+// "/me" with that user's fields.
 using System;
 using System.Collections.Generic;
 using Newtonsoft.Json;
@@ -121,13 +121,6 @@ namespace Facebook.Unity
                     }
                 }
                 result.RawResult = JsonConvert.SerializeObject(answer);
-            }
-            else if (method == HttpMethod.GET && path.Length == 2 && path[1] == "picture")
-            {
-                int width;
-                int size = args.ContainsKey("width") && int.TryParse(args["width"], out width) ? width : 50;
-                result.Texture = new Texture2D(size, size);
-                result.RawResult = string.Empty;
             }
             else
             {

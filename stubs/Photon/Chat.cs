@@ -38,8 +38,6 @@ namespace ExitGames.Client.Photon.Chat
     public class ChatChannel
     {
         public readonly string Name;
-        public readonly List<string> Senders = new List<string>();
-        public readonly List<object> Messages = new List<object>();
 
         public ChatChannel(string name)
         {
@@ -230,13 +228,10 @@ namespace ExitGames.Client.Photon.Chat
 
         internal void Receive(string channelName, string[] senders, object[] messages)
         {
-            ChatChannel channel;
-            if (!PublicChannels.TryGetValue(channelName, out channel))
+            if (!PublicChannels.ContainsKey(channelName))
             {
                 return;
             }
-            channel.Senders.AddRange(senders);
-            channel.Messages.AddRange(messages);
             listener.OnGetMessages(channelName, senders, messages);
         }
 

@@ -220,7 +220,7 @@ public static class PhotonNetwork
 
     public static int GetPing()
     {
-        return PhotonSim.ping;
+        return 0;
     }
 
     // ---- inside the stand-in ----

@@ -23,9 +23,6 @@ public static class PhotonSim
     // RPCs the local client sent towards other clients (All and AllViaServer ones also ran here).
     public static readonly List<SentRpc> sentMessages = new List<SentRpc>();
 
-    // What PhotonNetwork.GetPing() answers, in milliseconds.
-    public static int ping;
-
     private static int nextId = 2;
 
     // A player joins the local client's room (OnPhotonPlayerConnected); null outside a room.
@@ -145,7 +142,6 @@ public static class PhotonSim
     {
         PhotonNetwork.Reset();
         sentMessages.Clear();
-        ping = 0;
         nextId = 2;
         ChatSim.Reset();
     }

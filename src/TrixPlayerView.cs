@@ -180,7 +180,7 @@ public class TrixPlayerView : MonoBehaviour
                 doublingPanel.SetActive(true);
             }
         }
-        else if (playerType == Type.AI)
+        else
         {
             StartAi(DoubleAsAi(playerModel));
         }
@@ -396,6 +396,12 @@ public class TrixPlayerView : MonoBehaviour
     private IEnumerator DoubleAsAi(TrixPlayer me)
     {
         yield return new WaitForSeconds(thinkingTime);
+
+        // A Remote seat doubles only if it turns AI (its player left) before it is done
+        while (playerType == Type.Remote && IsDoublingFor(me))
+        {
+            yield return null;
+        }
 
         aiThinking = false;
 

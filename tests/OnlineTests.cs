@@ -181,10 +181,14 @@ public class OnlineTests
         Assert.NotEqual(1, game.CurrentGamePlayer.playerIndex);
         Assert.True(Sent("PlayCardRPC").Count > plays);
 
-        // Bob leaves: the computer takes his seat; he comes back to it
-        Run("leave Bob", "wait 1");
+        // Bob leaves during a doubling: the computer takes his seat and doubles for him, the first
+        // trick begins; he comes back to it
+        PlayOnline(() => game.currentGame == TrixGame.GameType.Complex && game.complexSubGame.doublingTime);
+        Run("leave Bob", "rpc Ali TryFinishedDoubling 1", "click DoneDoubling", "wait 8");
         Assert.Equal("", Seats[2]);
         Assert.Equal(TrixPlayerView.Type.AI, views[2].playerType);
+        Assert.False(game.complexSubGame.doublingTime);
+        Assert.True(game.complexSubGame.tricks.Count == 0 && game.complexSubGame.currentTrick.plays.Count > 0);
         Run("join Bob", "wait 1");
         Assert.Equal(Id("Bob"), Seats[2]);
         Assert.Equal(TrixPlayerView.Type.Remote, views[2].playerType);

@@ -357,7 +357,24 @@ public class TrixGame : Game<PlayableCard, TrixPlayer>
             p.hand.FireChanged();
         }
 
-        this.CurrentGame.Resume();
+        if (this.choosingGameType)
+        {
+            if (this.onKingdomChoice != null)
+            {
+                this.onKingdomChoice(this.players[this.currentPlayer]);
+            }
+        }
+        else if (this.currentGame == GameType.Trix ? !this.trixSubGame.gameStarted : !this.complexSubGame.gameStarted)
+        {
+            if (this.onAnyGameEnded != null)
+            {
+                this.onAnyGameEnded();
+            }
+        }
+        else
+        {
+            this.CurrentGame.Resume();
+        }
     }
 
     public void ChooseGameType(GameType t)

@@ -43,8 +43,7 @@ public class TrixPlayer : Player, IDeserializable
 
 	private void UpdateHandCards(CardCollection<PlayableCard> obj)
 	{
-		if(hand.Count > 0)
-			handCards = hand.Select(pc => pc.id).ToList();
+		handCards = hand.Select(pc => pc.id).ToList();
 	}
 
 	/// retrieve o numero de cards da mao de um naipe especifico

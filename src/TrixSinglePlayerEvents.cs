@@ -59,6 +59,7 @@ public class TrixSinglePlayerEvents : TrixEventHandler {
   private void OnGameEnded()
   {
     AnalyticsController.OnSinglePlayerFinish(game);
+    PlayerPrefs.DeleteKey("Game");
     InterstitialsController.Instance.SinglePlayerFinished();
   }
 

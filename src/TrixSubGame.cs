@@ -154,6 +154,7 @@ public class TrixSubGame : Game<PlayableCard, TrixPlayer>
 			if(onPlayerSkip != null)
 				onPlayerSkip(CurrentPlayer);
 
+			IncrementTurn();
 			FindNextPlayer();
 		} 
 		else //Caso contrario marca as cartas validas e inicia a vez dele

@@ -50,6 +50,17 @@ public class OfflineJobTests
         Assert.True(done());
     }
 
+    /// <summary>Leaves and continues the saved game: the hands come back as they were, and it resumes.</summary>
+    static TrixGame LeaveAndContinue(TrixGame game)
+    {
+        var hands = game.players.Select(Hand).ToList();
+        TestHost.Run("click OnExitClick", "wait 1", "click Play", "click SinglePlayer", "click ContinuePreviousGame");
+        Assert.True(TestHost.RunUntil(() => Game != null));
+        Assert.Equal(hands, Game.players.Select(Hand).ToList());
+        TestHost.Run("wait 2");
+        return Game;
+    }
+
     static void InDir(Action<string> test)
     {
         string dir = TestHost.TempDir();
@@ -139,6 +150,7 @@ public class OfflineJobTests
         var game = StartSingle(scoring.ToString());
         Assert.Equal(scoring, game.scoreType);
         Assert.Equal("Sami", game.players[0].playerName);
+        game = LeaveAndContinue(game);
 
         PlayUntil(() => game.dealsCount == 8 && !game.gameStarted);
         TestHost.Run("wait 1");
@@ -176,6 +188,9 @@ public class OfflineJobTests
         TestHost.Run("click Hide", "wait 2");
         Assert.Equal("Menu", Application.loadedLevelName);
         Assert.NotNull(Button("Play"));
+        // The save from the leave is gone with the ended game: SinglePlayer opens a new one.
+        TestHost.Run("click Play", "click SinglePlayer");
+        Assert.Equal("Single", Application.loadedLevelName);
         Assert.Empty(TestHost.Errors);
     }
 
@@ -222,6 +237,15 @@ public class OfflineJobTests
         Assert.Equal(TrixGame.GameType.Complex, resumed.currentGame);
         int played = resumed.complexSubGame.playedCards.Count;
         PlayUntil(() => resumed.complexSubGame.playedCards.Count > played + 4, 30);
+
+        // Left at a contract choice, then between deals (the popup shown): each goes on.
+        PlayUntil(() => resumed.choosingGameType && resumed.players.All(p => p.hand.Count == 13));
+        var atChoice = LeaveAndContinue(resumed);
+        PlayUntil(() => !atChoice.choosingGameType, 30);
+        PlayUntil(() => Text("NextDealIn") != null);
+        int deals = atChoice.dealsCount;
+        var betweenDeals = LeaveAndContinue(atChoice);
+        PlayUntil(() => betweenDeals.dealsCount > deals, 30);
 
         TestHost.Run("click OnExitClick", "wait 1", "click Play", "click SinglePlayer", "click StartNewGame", "wait 2");
         Assert.Equal("Single", Application.loadedLevelName);

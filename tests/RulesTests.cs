@@ -120,6 +120,15 @@ public class RulesTests
         Assert.Equal(0, game.CurrentGamePlayer.playerIndex);
         Play(game, 0, "JC");
         Assert.Equal(1, game.CurrentGamePlayer.playerIndex);
+
+        // A skipped lead counts its turn: in Partnership the twos show after the fourth.
+        game = Deal(TrixGame.ScoringType.Partnership, TrixGame.GameType.Trix,
+            "2H 3H 4H 5H 6H 7H 8H 9H TH QH KH AH 2C", "JH 3C 4C 5C 6C 7C 8C 9C TC JC QC KC AC", Diamonds, Spades);
+        Play(game, 1, "JH");
+        Play(game, 2, "JD");
+        Assert.False(Card(game, "2S").visible);
+        Play(game, 3, "JS");
+        Assert.True(Card(game, "2S").visible);
     }
 
     [Fact]

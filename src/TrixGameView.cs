@@ -147,7 +147,15 @@ public class TrixGameView : BitStrap.Singleton<TrixGameView> {
 
 		LoadPoV();
 
-		game.Resume();
+		// A game left while a deal was on its way has the contract choice pending and hands that
+		// were never dealt (empty, or a Trix deal's leftovers): deal as the game would have done,
+		// and the deal offers the choice.
+		if (game.choosingGameType && game.players.Exists(p => p.hand.Count != 13)) {
+			eventHandler.DealCards();
+		}
+		else {
+			game.Resume();
+		}
 	}
 
 	public void SetupInitialDeck() {

@@ -215,7 +215,11 @@ public class OfflineJobTests
     {
         TestHost.Start();
         TestHost.NewGuest();
-        var game = StartSingle("Solo");
+        // Left while the first deal is on its way: Continue deals, and the game goes on.
+        TestHost.Run("click SinglePlayer", "wait 1", "click Solo", "wait 1.5");
+        var game = LeaveAndContinue(Game);
+        TestHost.Run("wait 1");
+        Assert.All(game.players, p => Assert.Equal(13, p.hand.Count));
         PlayUntil(() => game.currentGame == TrixGame.GameType.Complex && game.complexSubGame.tricks.Count >= 2 && game.complexSubGame.currentTrick.plays.Count > 0);
 
         string saved = game.ExportGame(), complex = game.ExportComplexSubgame();

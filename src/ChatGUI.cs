@@ -124,30 +124,27 @@ public class ChatGUI : MonoBehaviour
     private void OnMessageReceived(string sender, string msg)
     {
         ChatEntry last = entries.LastOrDefault();
-        if(last != null)
+        // Same sender as the last entry: the text is appended instead of adding a row.
+        if(last != null && last.originalSender == sender)
         {
-            // Same sender as the last entry: the text is appended instead of adding a row.
-            if(last.originalSender == sender)
-            {
-                last.AppendMessage(msg);
-            }
-            else
-            {
-                GameObject go = Instantiate(chatEntryPrefab).gameObject;
-                ChatEntry entry = go.GetComponent<ChatEntry>();
-                entry.Set(sender, msg, sender == PhotonNetwork.playerName);
-                entry.transform.SetParent(messageGroup.transform, false);
+            last.AppendMessage(msg);
+        }
+        else
+        {
+            GameObject go = Instantiate(chatEntryPrefab).gameObject;
+            ChatEntry entry = go.GetComponent<ChatEntry>();
+            entry.Set(sender, msg, sender == PhotonNetwork.playerName);
+            entry.transform.SetParent(messageGroup.transform, false);
 
-                if (!colorToClient.ContainsKey(sender))
-                {
-                    // Int Random.Range excludes the max. Each sender keeps one color for the
-                    // panel's lifetime, colors may repeat, and the list must not be empty.
-                    colorToClient[sender] = possibleTitleColors[Random.Range(0, possibleTitleColors.Count)];
-                }
-                entry.SetColor(colorToClient[sender]);
-
-                entries.Add(entry);
+            if (!colorToClient.ContainsKey(sender))
+            {
+                // Int Random.Range excludes the max. Each sender keeps one color for the
+                // panel's lifetime, colors may repeat, and the list must not be empty.
+                colorToClient[sender] = possibleTitleColors[Random.Range(0, possibleTitleColors.Count)];
             }
+            entry.SetColor(colorToClient[sender]);
+
+            entries.Add(entry);
         }
 
         this.OnNewMessage();

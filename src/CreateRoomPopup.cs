@@ -44,6 +44,7 @@ public class CreateRoomPopup : UguiWindow
     base.OpenSelf();
     roomNameText.text = PlayerProfile.ActiveProfile.playerName;
     roomPasswordText.text = string.Empty;
+    roomPasswordString = string.Empty;
     buyLockedRoomIapButton.SetActive(!PlayerProfile.ActiveProfile.HasLockedRoomsIap);
     SetRoomName();
   }

@@ -70,6 +70,7 @@ public class GameInvitePopup : SingletonUguiWindow<GameInvitePopup>
 		{
 			return;
 		}
+		joiningRoom = false;
 		closeButton.gameObject.SetActive(true);
 		popupText.text = LocalizationHelper.Localized(FailLocalizationKey);
 	}
@@ -80,10 +81,12 @@ public class GameInvitePopup : SingletonUguiWindow<GameInvitePopup>
 		{
 			return;
 		}
+		joiningRoom = false;
 		Close();
 	}
 	
 	// Testing purposes
+#if UNITY_EDITOR
 	void Update()
 	{
 		if (Input.GetKeyDown(KeyCode.U))
@@ -91,4 +94,5 @@ public class GameInvitePopup : SingletonUguiWindow<GameInvitePopup>
 			Open("TestPlayer", "TestPlayer", "TestPlayer");
 		}
 	}
+#endif
 }

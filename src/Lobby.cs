@@ -93,7 +93,7 @@ public class Lobby : Photon.PunBehaviour
     options.customRoomProperties["m"] = gameMode;
     options.customRoomProperties["st"] = string.Empty;
     options.customRoomProperties["pw"] = password;
-    options.customRoomProperties["rr"] = ranked ? PlayerProfile.ActiveProfile.RoomRank : RoomRank.Unranked;
+    options.customRoomProperties["rr"] = (int)(ranked ? PlayerProfile.ActiveProfile.RoomRank : RoomRank.Unranked);
 
     options.customRoomPropertiesForLobby = new string[] { "s", "m", "st", "pw", "rr", "np", "pl" };
 

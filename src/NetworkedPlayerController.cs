@@ -144,6 +144,8 @@ public class NetworkedPlayerController : Singleton<NetworkedPlayerController>
         if (PhotonNetwork.isMasterClient)
         {
             var spotIndex = this.players.IndexOf(oldPlayer.name);
+            if (spotIndex == -1)
+                return;
             this.photonView.RPC("AddToWaitingList", PhotonTargets.All, oldPlayer.name, spotIndex);
             this.photonView.RPC("RemoveFromSpot", PhotonTargets.All, oldPlayer.name, spotIndex);
         }
@@ -161,13 +163,16 @@ public class NetworkedPlayerController : Singleton<NetworkedPlayerController>
         var indexes = new List<int> { 0, 1, 2, 3 };
         var photonPlayersL = indexes.Select(i => PhotonNetwork.playerList.FirstOrDefault(p => p.name == this.players[i])).ToList();
         this.players[p2Spot] = string.Empty;
-        this.AssignSpot(photonPlayersL[p2], p2Spot);
+        if (photonPlayersL[p2] != null)
+            this.AssignSpot(photonPlayersL[p2], p2Spot);
         if (photonPlayersL[p2Spot] != null)
         {
             this.players[p2] = string.Empty;
             this.AssignSpot(photonPlayersL[p2Spot], p2);
+            if (photonPlayersL[p2] == null)
+                this.photonView.RPC("RemoveFromSpot", PhotonTargets.All, photonPlayersL[p2Spot].name, p2Spot);
         }
-        else
+        else if (photonPlayersL[p2] != null)
         {
             this.photonView.RPC("RemoveFromSpot", PhotonTargets.All, photonPlayersL[p2].name, p2);
         }
@@ -204,7 +209,7 @@ public class NetworkedPlayerController : Singleton<NetworkedPlayerController>
 
     private void AssignSpot(PhotonPlayer player, int spotIndex)
     {
-        if (!PhotonNetwork.isMasterClient || !string.IsNullOrEmpty(this.players[spotIndex]))
+        if (!PhotonNetwork.isMasterClient || spotIndex == -1 || !string.IsNullOrEmpty(this.players[spotIndex]))
             return;
 
         Debug.Log(string.Format("Assigning spot {1} to Player {0}", player.name, spotIndex));
@@ -408,7 +413,7 @@ public class NetworkedPlayerController : Singleton<NetworkedPlayerController>
             for (int i = 0; i < 4; ++i)
             {
                 this.trixNetworker.game.players[i].playerName = string.IsNullOrEmpty(this.players[i]) ? this.defaultNames[i].String : this.PlayerNames[i];
-                this.trixNetworker.game.players[i].playerRawName = string.IsNullOrEmpty(this.players[i]) ? this.defaultNames[i].data : this.photonPlayers[i].customProperties["display_name"] as string;
+                this.trixNetworker.game.players[i].playerRawName = this.photonPlayers[i] == null ? this.defaultNames[i].data : this.photonPlayers[i].customProperties["display_name"] as string;
             }
 
             if (PhotonNetwork.isMasterClient)

@@ -41,7 +41,7 @@ public class PartnerSelectionController : Singleton<PartnerSelectionController>,
         {
             this.counter -= Time.deltaTime;
 
-            if (this.counter <= 0.0f)
+            if (this.counter <= 0.0f && PhotonNetwork.isMasterClient)
             {
                 this.photonView.RPC("EndSelectionRPC", PhotonTargets.All);
             }
@@ -203,12 +203,13 @@ public class PartnerSelectionController : Singleton<PartnerSelectionController>,
             this.pendingInvites[targetIndex] = askerIndex;
             this.photonView.RPC("EndSelectionRPC", PhotonTargets.All);
         }
-        else
+        else if (askerIndex != -1)
         {
             var askerName = this.networkedPlayerController.players[askerIndex];
-            var askerPlayer = PhotonNetwork.playerList.First(pl => pl.name == askerName);
+            var askerPlayer = PhotonNetwork.playerList.FirstOrDefault(pl => pl.name == askerName);
             this.pendingInvites[askerIndex] = -1;
-            this.photonView.RPC("InviteRefused", askerPlayer);
+            if (askerPlayer != null)
+                this.photonView.RPC("InviteRefused", askerPlayer);
         }
 
         this.currentInviter = null;
@@ -227,11 +228,13 @@ public class PartnerSelectionController : Singleton<PartnerSelectionController>,
 
     public void AcceptInvite(PhotonPlayer asker)
     {
+        this.currentInviter = null;
         this.photonView.RPC("InviteAnswer", PhotonTargets.MasterClient, true);
     }
 
     public void RefuseInvite(PhotonPlayer asker)
     {
+        this.currentInviter = null;
         this.photonView.RPC("InviteAnswer", PhotonTargets.MasterClient, false);
     }
 

@@ -59,10 +59,10 @@ public class PartnerSelectionView : BitStrap.Singleton<PartnerSelectionView>
             timeLeftText.text = PartnerSelectionController.Instance.TimeLeft.ToString();
         }
 
-        if (askPopup.activeSelf)
+        if (askPopup.activeSelf && currentInvite != null)
         {
-            // The invite title is rebuilt each frame from the inviter's display_name property, so
-            // currentInvite must be set while askPopup is active.
+            // The invite title is rebuilt each frame from the inviter's display_name property; while
+            // waiting for an answer there is no invite and the waiting title stays.
             var displayName = (string) currentInvite.customProperties["display_name"];
             CustomString customDisplay = displayName;
             if (!I2.Loc.LocalizationManager.IsRight2Left) askPopupTitle.text = LocalizationHelper.LocalizedFormat(wantsToPartnerLocalizationKey, customDisplay.String);

@@ -26,7 +26,8 @@ public class PartnerSelectionViewEntry : MonoBehaviour
 
     private void OnReceivedProfile(BcPlayer<PlayerSummaryData> partner)
     {
-        nameText.text = partner.DisplayName; //set the text to the name retrieved by the summary
+        if (partner.profileId == playerName)
+            nameText.text = partner.DisplayName; //set the text to the name retrieved by the summary
     }
 
     public void Ask()

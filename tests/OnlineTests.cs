@@ -145,11 +145,16 @@ public class OnlineTests
         NewRoom("Mine", "type RoomPassword 1234", "toggle Fast", "toggle Partnership", "toggle Ranked");
         var props = PhotonNetwork.room.customProperties;
         Assert.Equal(new object[] { "Fast", "Partnership", "1234", (int)Lobby.RoomRank.Beginner },
-            new[] { props["s"], props["m"], props["pw"], (int)props["rr"] });
+            new[] { props["s"], props["m"], props["pw"], props["rr"] });
 
         // Rejoin the room that kept the seat
         Run("click OnExitClick", "wait 2", "click RejoinRoom/Join", "wait 2");
         Assert.Equal("Comeback", PhotonNetwork.room.name);
+
+        // A locked room that could not be made (the name is taken) leaves no password to the next one
+        Run("click OnExitClick", "wait 2", "click CreateRoom", "type RoomName Alpha", "type RoomPassword 1234", "click Create", "wait 2");
+        NewRoom("Open");
+        Assert.Equal("", PhotonNetwork.room.customProperties["pw"]);
     }
 
     [Fact]
@@ -214,6 +219,7 @@ public class OnlineTests
 
         Run("click Ali/Ask", "wait 0.5");
         Assert.Equal("Waiting for an answer...", Text("PartnerQuestionText"));
+        Assert.Empty(TestHost.Errors);
         Assert.Contains(Id("Ali") + " -> RequestAnswer(" + Id("me") + ")", Sent("RequestAnswer"));
         Run("rpc Ali InviteAnswer false", "wait 0.5");
         Assert.Contains("Partner: Ali [Ask]", TestHost.Screen());
@@ -375,6 +381,13 @@ public class OnlineTests
         Assert.Equal(new[] { Id("Ali") }, (string[])PhotonNetwork.room.customProperties["pl"]);
         Run("wait 11", "join Dana", "wait 1");
         Assert.Equal(Id("Dana"), Seats[1]);
+
+        // Every seat taken or kept: a newcomer gets none, and leaves none behind
+        Run("leave Cara", "join Eve", "wait 1");
+        Assert.Equal(new[] { Id("me"), Id("Dana"), Id("Bob"), "" }, Seats);
+        Run("leave Eve", "wait 1", "join Cara", "wait 1");
+        Assert.Equal(new[] { "More players than spots in the room!" }, TestHost.Errors);
+        Assert.Equal(new[] { Id("me"), Id("Dana"), Id("Bob"), Id("Cara") }, Seats);
     }
 
     [Fact]
@@ -382,8 +395,25 @@ public class OnlineTests
     {
         ToLobby();
         NewRoom("Timeout", "toggle Partnership");
-        Run("join Ali", "join Bob", "join Cara", "wait 21");
+        // Bob asks, then drops and comes back before anyone answers
+        Run("join Ali", "join Bob", "join Cara", "wait 1", "rpc Bob AskForPartnership $me", "wait 0.5", "leave Bob", "join Bob", "wait 21");
+        Assert.Empty(TestHost.Errors);
         Assert.Equal(new[] { "Ali", "Bob", "Cara", "me" }.Select(Id).OrderBy(s => s), Seats.OrderBy(s => s));
         Assert.Equal(Seats.IndexOf(Id("me")), TrixGameView.Instance.playerPointOfView);
+
+        // Three start early and the draw pairs a player with the computer's seat
+        ToLobby();
+        NewRoom("Early", "toggle Partnership");
+        Run("join Ali", "join Bob", "wait 1", "click StartGame", "rpc Ali AcceptEarlyStart", "rpc Bob AcceptEarlyStart", "wait 1");
+        UnityEngine.Random.InitState(3);
+        Run("wait 21");
+        Assert.NotNull(Game);
+        Assert.Equal(new[] { "", "Ali", "Bob", "me" }.Select(n => n == "" ? n : Id(n)).OrderBy(s => s), Seats.OrderBy(s => s));
+        Assert.Equal(TrixPlayerView.Type.AI, TrixGameView.Instance.players[TrixGameView.Instance.SpotToIndex(Seats.IndexOf(""))].playerType);
+
+        // In another's room the master ends the selection, not this client's timer
+        ToLobby();
+        Run("room Four players=Dana,Ali,Bob m=Partnership", "wait 1", "click Four/JoinRoom", "wait 2", "rpc Dana StartSelectionRPC", "wait 21");
+        Assert.Empty(Sent("EndSelectionRPC"));
     }
 }

@@ -132,9 +132,9 @@ public partial class BcLeaderboard<T> where T : new()
             return;
         }
 
-        // E.g. MaxIndex 19, PageSize 9 and size 100 give 19..28; with size 25 the end clamps to 24
+        // E.g. MaxIndex 19, PageSize 9 and size 100 give 20..29; with size 25 the end clamps to 24
         // and the start becomes 15.
-        int newEnd = UnityEngine.Mathf.Clamp(MaxIndex + PageSize, 0, leaderboardSize - 1);
+        int newEnd = UnityEngine.Mathf.Clamp(MaxIndex + 1 + PageSize, 0, leaderboardSize - 1);
         int newStart = newEnd - PageSize;
 
         GetLeaderboardPage(newStart, newEnd, callback);
@@ -148,7 +148,7 @@ public partial class BcLeaderboard<T> where T : new()
         }
 
         // Clamped at 0, e.g. MinIndex 5 and PageSize 9 give 0..9.
-        int newStart = UnityEngine.Mathf.Clamp(MinIndex - PageSize, 0, int.MaxValue);
+        int newStart = UnityEngine.Mathf.Clamp(MinIndex - 1 - PageSize, 0, int.MaxValue);
         int newEnd = newStart + PageSize;
 
         GetLeaderboardPage(newStart, newEnd, callback);

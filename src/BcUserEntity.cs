@@ -50,7 +50,7 @@ public class BcUserEntity<T> where T:new(){
             typeof(T).Name,                  
             delegate(string jsonData, object cbObject) {
                 var response = JsonReader.Deserialize<BcResponse<BcUserEntity<T>>>(jsonData);
-                if(response != null){
+                if(response != null && response.data != null){
                     response.data.UpdateCachedJson();
                     Callback.Trigger(callback, response.data);
                 } else {

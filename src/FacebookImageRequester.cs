@@ -10,7 +10,7 @@ public class FacebookImageRequester : Singleton<FacebookImageRequester>
 
     public void RequestImage(string id, Action<Texture2D> callback)
     {
-        if (pictures.ContainsKey(id))
+        if (pictures.ContainsKey(id) && pictures[id] != null)
         {
             callback.Invoke(pictures[id]);
             return;

@@ -82,13 +82,15 @@ public class FacebookManager : BitStrap.Singleton<FacebookManager>
             return;
         }
 
-        var perms = new List<string>() { "public_profile", "email", "user_friends" };
+        var perms = new List<string>() { "public_profile", "email", "user_friends", "user_location" };
         FB.LogInWithReadPermissions(perms, AuthCallback);
     }
 
     public void Logout()
     {
         FB.LogOut();
+        username = null;
+        response = null;
         onLogout.Call();
     }
 
@@ -101,7 +103,7 @@ public class FacebookManager : BitStrap.Singleton<FacebookManager>
     {
         if (FB.IsLoggedIn)
         {
-            FB.API("/me?fields=id,first_name", HttpMethod.GET, OnReceivedPlayerInformation);
+            FB.API("/me?fields=id,first_name,location{location}", HttpMethod.GET, OnReceivedPlayerInformation);
             hasLoggedInBefore.Value = true;
         }
     }

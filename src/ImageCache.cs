@@ -31,14 +31,19 @@ public class ImageCache : BitStrap.Singleton<ImageCache>
 
         yield return www;
 
-        if (www.texture == null || !string.IsNullOrEmpty(www.error))
+        Texture2D loaded = www.texture;
+        if (loaded == null || !string.IsNullOrEmpty(www.error))
         {
+            Destroy(loaded);
+            www.Dispose();
             Callback.Trigger(callback, null);
             yield break;
         }
 
+        Destroy(loaded);
         Texture2D tex = new Texture2D(2, 2);
         www.LoadImageIntoTexture(tex);
+        www.Dispose();
 
         cache[url] = tex;
         Callback.Trigger(callback, tex);

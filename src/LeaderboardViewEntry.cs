@@ -12,6 +12,7 @@ public class LeaderboardViewEntry : MonoBehaviour
   public Text nameText;
   public Text scoreText;
   public Texture2D defaultPlayerImage;
+  string pictureUrl;
 
   public void Setup(BcLeaderboard<PlayerSummaryData>.LeaderboardData data)
   {
@@ -30,9 +31,11 @@ public class LeaderboardViewEntry : MonoBehaviour
     scoreText.text = data.score.ToString();
     pictureMask.SetActive(true);
 
+    pictureUrl = data.pictureUrl;
     Singleton<ImageCache>.Instance.GetImage(data.pictureUrl, (t) =>
     {
-      picture.texture = t ?? defaultPlayerImage;
+      if (pictureUrl == data.pictureUrl)
+        picture.texture = t ?? defaultPlayerImage;
     });
   }
 }

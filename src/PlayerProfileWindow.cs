@@ -40,6 +40,11 @@ public class PlayerProfileWindow : BitStrap.Singleton<PlayerProfileWindow>
         PlayerProfile.ActiveProfile.onFriendListUpdated.Register(UpdateFriendState);
     }
 
+    private void OnDestroy()
+    {
+        PlayerProfile.ActiveProfile.onFriendListUpdated.Unregister(UpdateFriendState);
+    }
+
     private void SetDefaults()
     {
         nameText.text = string.Empty;
@@ -93,6 +98,9 @@ public class PlayerProfileWindow : BitStrap.Singleton<PlayerProfileWindow>
 
         BcProfileCache<PlayerSummaryData>.FindProfile(player.name, profile =>
         {
+            if (currentPlayer != player)
+                return;
+
             nameText.text = profile.DisplayName;
 
             var country = profile.summaryFriendData.country;
@@ -101,7 +109,7 @@ public class PlayerProfileWindow : BitStrap.Singleton<PlayerProfileWindow>
 
             if (!string.IsNullOrEmpty(profile.pictureUrl))
             {
-                ImageCache.Instance.GetImage(profile.pictureUrl, t => profilePicture.texture = t);
+                ImageCache.Instance.GetImage(profile.pictureUrl, t => { if (currentPlayer == player) profilePicture.texture = t; });
             }
         });
 

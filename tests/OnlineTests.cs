@@ -279,6 +279,10 @@ public class OnlineTests
         Run("click AddFriend", "wait 1");
         Assert.False(PlayerProfile.ActiveProfile.IsFriend(Id("Ali")));
         Assert.Equal("Add friend", Text("AddFriendText"));
+
+        // Bob's card, still looking Bob up, is left for Ali's: Ali's stays
+        Run("join Bob", "wait 0.1", "click Frame2", "click Frame1", "wait 1");
+        Assert.Equal(new[] { "Ali", "1250" }, new[] { "ProfileName", "Elo" }.Select(Text));
     }
 
     [Fact]
@@ -320,6 +324,10 @@ public class OnlineTests
         Run("click MoveRight", "wait 1");
         Assert.Equal("10Iman,11Jad,12Kamal,13Lina,14Maha,15Nabil,16Omar,17Rami", rows());
         Run("click SkipLeft", "wait 1");
+        Assert.StartsWith("1Ali,2Bob,", rows());
+        Run("click MoveRight", "wait 1");
+        Assert.Equal("9Sami,10Iman,11Jad,12Kamal,13Lina,14Maha,15Nabil,16Omar", rows());
+        Run("click MoveLeft", "wait 1");
         Assert.StartsWith("1Ali,2Bob,", rows());
 
         Run("click ShowCountryLeaderboard", "wait 1");

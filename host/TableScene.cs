@@ -234,7 +234,7 @@ public static partial class Scenes
         var ui = Add<HeartsUIView>(root, "UI");
         ui.turnIndicator = new GameObject[4];
         ui.scoreIndicator = new HeartsTrickScoreView[4];
-        ui.heartsBroken = Text(ui.transform, "HeartsBroken", "Hearts not broken yet").gameObject;
+        ui.heartsBroken = Text(ui.transform, "HeartsBroken", "Hearts broken").gameObject;
 
         var seats = Panel(root, "Seats").transform;
         for (int i = 0; i < 4; i++)

@@ -8,7 +8,7 @@ internal class ComplexRuleDontLeadTrickWithExaustedSuit : AiPlayRule
     }
 
     /// <summary>
-    /// When leading, plays the lowest card of the first suit that some opponent still holds, so the
+    /// When leading, plays the lowest card of the first of its suits that some opponent still holds, so the
     /// lead is not a suit nobody else can follow.
     /// </summary>
     public override PlayableCard GetPlay(TrixGame game)
@@ -31,7 +31,7 @@ internal class ComplexRuleDontLeadTrickWithExaustedSuit : AiPlayRule
         {
             var suit = pair.Key;
             var count = game.players.Where(player => player.playerIndex != tp.playerIndex).Sum(player => player.hand.Count(pc => pc.suit == suit));
-            if (count != 0)
+            if (pair.Value != 0 && count != 0)
             {
                 chosenSuit = suit;
                 break;

@@ -10,6 +10,11 @@ public class DebugTest : MonoBehaviour
     log.text = string.Empty;
   }
 
+  private void OnDestroy()
+  {
+    Application.logMessageReceived -= CaptureLog;
+  }
+
   void CaptureLog(string condition, string stacktrace, LogType type)
   {
     log.text += condition + "\n";

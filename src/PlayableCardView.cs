@@ -190,10 +190,12 @@ public class PlayableCardView : CardView, IPointerClickHandler, IBeginDragHandle
     public void OnPointerClick(PointerEventData eventData)
     {
         // The first tap only records its time. A second tap within doubleTapDelay seconds plays
-        // the card.
+        // the card, and the tap after it is a first tap again.
         if (Time.time <= (lastTapTime + doubleTapDelay))
         {
             Click();
+            lastTapTime = float.MinValue;
+            return;
         }
 
         lastTapTime = Time.time;

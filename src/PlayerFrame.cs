@@ -136,7 +136,7 @@ public class PlayerFrame : MonoBehaviour
         }
         else
         {
-            if(TrixGameView.Instance.players[Index].playerType == TrixPlayerView.Type.AI)
+            if(TrixGameView.Instance.players[index].playerType == TrixPlayerView.Type.AI)
             {
 				SetSprite(( index % 2 == 0) ? femaleAiPictures[UnityEngine.Random.Range(0, femaleAiPictures.Count)] : maleAiPictures[UnityEngine.Random.Range(0, maleAiPictures.Count)]);
             }

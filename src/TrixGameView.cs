@@ -102,6 +102,7 @@ public class TrixGameView : BitStrap.Singleton<TrixGameView> {
 		eventHandler.Setup(game);
 
 		eventHandler.onKingdomChoice += OnKingdomChoice;
+		eventHandler.onPreCardsDeal += (List<List<PlayableCard>> c) => StartCoroutine(OnCardsDealt(c));
 
 		if (game.gameStarted == false) {
 			eventHandler.onMainGameBegin += SetupPlayers;

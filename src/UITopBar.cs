@@ -22,6 +22,11 @@ public class UITopBar : MonoBehaviour
         OnAudioStateChanged(PlayerProfile.ActiveProfile.settings.data.Audio);
     }
 
+    private void OnDestroy()
+    {
+        AudioController.onAudioStateChanged.Unregister(OnAudioStateChanged);
+    }
+
     private void OnAudioStateChanged(bool arg0)
     {
         soundViewToggle.isOn = !arg0;

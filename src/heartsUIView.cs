@@ -50,12 +50,12 @@ public class HeartsUIView : MonoBehaviour
 
     private void ResetUI()
     {
-        heartsBroken.gameObject.SetActive(true);
+        heartsBroken.gameObject.SetActive(false);
     }
 
     private void OnHeartsBroken()
     {
-        heartsBroken.gameObject.SetActive(false);
+        heartsBroken.gameObject.SetActive(true);
     }
 
     private void OnTrickCleared(HeartsGame.Trick obj)

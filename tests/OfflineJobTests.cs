@@ -245,6 +245,9 @@ public class OfflineJobTests
         PlayUntil(() => Text("NextDealIn") != null);
         int deals = atChoice.dealsCount;
         var betweenDeals = LeaveAndContinue(atChoice);
+        // The next deal is laid out at the seats before the hands take it.
+        Assert.True(TestHost.RunUntil(() => TrixGameView.Instance.modelToView.Count > 0));
+        Assert.All(betweenDeals.players, p => Assert.Empty(p.hand));
         PlayUntil(() => betweenDeals.dealsCount > deals, 30);
 
         TestHost.Run("click OnExitClick", "wait 1", "click Play", "click SinglePlayer", "click StartNewGame", "wait 2");
@@ -276,6 +279,7 @@ public class OfflineJobTests
                 refused = true;
             }
             TestHost.Run("tap playable", "wait 1");
+            Assert.Equal(game.brokeHearts, Text("HeartsBroken") != null);
         }
         TestHost.Run("wait 4");
         Assert.True(refused);

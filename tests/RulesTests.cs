@@ -362,5 +362,17 @@ public class RulesTests
         Assert.Equal("JH", ask(AiLevel.Easy));
         Assert.Equal("JH", ask(AiLevel.Medium));
         Assert.Equal("JS", ask(AiLevel.Hard));
+
+        // Complex, seat 0 to lead with no heart left and the clubs gone from the other hands: it
+        // leads a diamond, which the others can follow.
+        game = Deal(TrixGame.ScoringType.Partnership, TrixGame.GameType.Complex,
+            "7H AC 2C 3C 4C 5C 6C 7C 8C 9C TC 2D 3D", "KC 2H 2S 3S 4S 5S 6S 7S 8S 9S TS JS QS",
+            "JC 3H KS AS 4D 5D 6D 7D 8D 9D TD JD QD", "QC 4H 5H 6H 8H 9H TH JH QH KH AH KD AD");
+        for (int i = 0; i < 4; i++)
+            game.FinishedDoubling(game.players[i]);
+        foreach (string card in "AC KC JC QC 7H 2H 3H 4H".Split(' '))
+            Play(game, game.CurrentGamePlayer.playerIndex, card);
+        var rule = engine.playRules.Find(r => r.GetType().Name == "ComplexRuleDontLeadTrickWithExaustedSuit");
+        Assert.Equal("2D", rule.GetPlay(game)?.ToString());
     }
 }

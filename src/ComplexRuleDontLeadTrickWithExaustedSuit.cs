@@ -8,8 +8,8 @@ internal class ComplexRuleDontLeadTrickWithExaustedSuit : AiPlayRule
     }
 
     /// <summary>
-    /// When leading, plays the lowest card of the first of its suits that some opponent still holds, so the
-    /// lead is not a suit nobody else can follow.
+    /// When leading, plays the lowest card of the first of its suits that some opponent still holds,
+    /// so the lead is not a suit nobody else can follow.
     /// </summary>
     public override PlayableCard GetPlay(TrixGame game)
     {

@@ -16,11 +16,9 @@ public abstract class AiPlayRule : AiRule {
 
   protected List<TrixPlayer> GetPartnershipOpponents(TrixGame game) {
     TrixPlayer currentPlayer = game.CurrentGamePlayer;
-    List<TrixPlayer> opponents;
-    opponents = new List<TrixPlayer> { 
+    return new List<TrixPlayer> { 
       game.players[((currentPlayer.playerIndex+1)%4)], 
       game.players[((currentPlayer.playerIndex+3)%4)] };
-    return opponents;
   }
 
   protected bool IsLastPlay(ComplexSubGame.Trick trick) {

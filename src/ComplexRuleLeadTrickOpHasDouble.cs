@@ -9,7 +9,7 @@ public class ComplexRuleLeadTrickOpHasDouble : AiPlayRule
     }
 
     /// <summary>
-    /// In solo scoring, when leading, plays the highest card below 10 in a suit in which an
+    /// In solo scoring, when leading, plays the highest card below the Queen in a suit in which an
     /// opponent holds an unplayed doubled card, hoping to draw it out.
     /// </summary>
     public override PlayableCard GetPlay(TrixGame game)
@@ -31,7 +31,7 @@ public class ComplexRuleLeadTrickOpHasDouble : AiPlayRule
             return null;
         }
 
-        var suitsWhereOpHad10orAbove = new List<PlayableCard>();
+        var opponentDoubledCards = new List<PlayableCard>();
         foreach(var player in game.players)
         {
             if (player.playerIndex == tp.playerIndex)
@@ -39,14 +39,14 @@ public class ComplexRuleLeadTrickOpHasDouble : AiPlayRule
                 continue;
             }
 
-            suitsWhereOpHad10orAbove.AddRange(player.hand.Where(pc=> !pc.played && game.complexSubGame.DoubledCards.Contains(pc)));
+            opponentDoubledCards.AddRange(player.hand.Where(pc=> !pc.played && game.complexSubGame.DoubledCards.Contains(pc)));
 
         }
 
         var validPlays = tp.FilterValidCards();
-        foreach (var card in suitsWhereOpHad10orAbove)
+        foreach (var card in opponentDoubledCards)
         {
-            var cardtoBePlays = validPlays.Where(pc=> pc.suit == card.suit && (int)pc.value < 10).OrderByDescending(pc=> pc.value).FirstOrDefault();
+            var cardtoBePlays = validPlays.Where(pc=> pc.suit == card.suit && pc.value < PlayableCard.Value.Queen).OrderByDescending(pc=> pc.value).FirstOrDefault();
             if(cardtoBePlays != null)
             {
                 return cardtoBePlays;

@@ -47,13 +47,12 @@ public class ComplexRuleLeadTrickSuitWith2Cards : AiPlayRule
             PlayableCard.Suit Key = kvp.Key;
             // Uses the whole hand, not just valid cards; the suit is known to be present because
             // its valid count is 2, so Min never sees an empty sequence.
-            var minValueOp2 = CurrentPlayer.hand.Where(pc => pc.suit == Key).Select(pc => pc.value);
-            var minValue = minValueOp2.Min();
+            var minValue = CurrentPlayer.hand.Where(pc => pc.suit == Key).Select(pc => pc.value).Min();
 
             bool SuitToAvoid = false;
 
             //Hack: Check if Suit is worth avoiding, Don't play if suit is high
-            if (Valids.Where(pc => pc.suit == Key).Any(pc => (int)pc.value >= 10))
+            if (Valids.Where(pc => pc.suit == Key).Any(pc => pc.value >= PlayableCard.Value.Queen))
                 continue;
 
             int Count = HandCards.Where(pc => pc.suit == Key).Count();

@@ -32,9 +32,9 @@ internal class ComplexRuleSmartAvoidDoubledCards : AiPlayRule
 
             foreach (var card in DoubledCards)
             {
-                // Keeps only cards of value 10 or less, ordered high to low, so the first one is
-                // the highest card under that cap.
-                var sameSuitHasMatchingOrHigherCards = currentCards.Where(pc => pc.suit == card.suit && (int)pc.value <= 10).OrderByDescending(pc => pc.value).ToList();
+                // Keeps only cards up to the Queen, ordered high to low, so the first one is the
+                // highest card under that cap.
+                var sameSuitHasMatchingOrHigherCards = currentCards.Where(pc => pc.suit == card.suit && pc.value <= PlayableCard.Value.Queen).OrderByDescending(pc => pc.value).ToList();
 
                 int sameSuitCount = sameSuitHasMatchingOrHigherCards.Count;
                 int playerCountSuit = player.SuitCount(card.suit);

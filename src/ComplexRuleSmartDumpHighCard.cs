@@ -39,13 +39,13 @@ internal class ComplexRuleSmartDumpHighCard : AiPlayRule
                 if (player.playerIndex == CurrentPlayer.playerIndex) continue;
                 if (currentTrick.plays.Any(te => te.playerIndex == player.playerIndex)) continue;
 
-                var hasMatchingSuit = player.hand.cards.Where(pc => pc.suit == Suit.Value).ToList();
-                if (hasMatchingSuit.Count <= 0)
+                var cardsOfSuit = player.hand.cards.Where(pc => pc.suit == Suit.Value).ToList();
+                if (cardsOfSuit.Count <= 0)
                     continue;
 
                 // Every remaining card of the suit for that player outranks ours, so they must win
                 // the trick over it.
-                if (hasMatchingSuit.All(pc => (int)pc.value > (int)card.value))
+                if (cardsOfSuit.All(pc => pc.value > card.value))
                 {
                     return card;
                 }

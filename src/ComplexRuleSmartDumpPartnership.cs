@@ -50,7 +50,7 @@ public class ComplexRuleSmartDumpPartnership : AiPlayRule
 
             // The partner is treated as winning if the second player did not follow suit or played
             // lower.
-            bool PartnerWinningTrick = (secondPlayerCard.suit != Suit.Value) || ((int)secondPlayerCard.value < (int)partnerCard.value);
+            bool PartnerWinningTrick = (secondPlayerCard.suit != Suit.Value) || (secondPlayerCard.value < partnerCard.value);
 
             var otherSuitCount = RulesUtil.GetSuitCount(OtherPlayers[0].hand);
             // A void opponent still to act cannot beat the partner in suit.
@@ -63,7 +63,7 @@ public class ComplexRuleSmartDumpPartnership : AiPlayRule
 
             // Looks for a remaining opponent card lower than the partner's; without one, the
             // partner is left taking the trick.
-            var OtherPlayerCards = OtherPlayers[0].hand.FirstOrDefault(x => x.suit == Suit.Value && (int)x.value < (int)partnerCard.value);
+            var OtherPlayerCards = OtherPlayers[0].hand.FirstOrDefault(x => x.suit == Suit.Value && x.value < partnerCard.value);
 
             if (OtherPlayerCards == null)
             {
@@ -76,31 +76,31 @@ public class ComplexRuleSmartDumpPartnership : AiPlayRule
             // With fewer than two plays we are second, so entry 0 is the opponent's lead.
             var currentHighCardOp1 = currentTrick.plays[0].Card;
 
-            // Despite the name this is the partner's lowest card of the suit; a void partner means
-            // a discard is made right away.
-            var ValidCardsOfSuit = Partner.hand.Where(x => x.suit == Suit.Value).OrderBy(x => x.value);
-            var highCardForSuitPlayerRightOp = ValidCardsOfSuit.FirstOrDefault();
+            // The partner's lowest card of the suit; a void partner means a discard is made right
+            // away.
+            var PartnerCardsOfSuit = Partner.hand.Where(x => x.suit == Suit.Value).OrderBy(x => x.value);
+            var partnerLowestCard = PartnerCardsOfSuit.FirstOrDefault();
 
-            if (highCardForSuitPlayerRightOp == null)
+            if (partnerLowestCard == null)
             {
                 return ValidCards.OrderBy(x => GetComplexValue(x)).FirstOrDefault();
             }
 
             var OtherPlayers2CardsOfSuit = OtherPlayers[0].hand.Where(x => x.suit == Suit.Value).OrderBy(x => x.value);
-            var highCardForSuitPlayerWrongOp = OtherPlayers2CardsOfSuit.FirstOrDefault();
+            var opponentLowestCard = OtherPlayers2CardsOfSuit.FirstOrDefault();
 
-            if (highCardForSuitPlayerWrongOp == null)
+            if (opponentLowestCard == null)
             {
                 // If the other opponent is void, discard only when the partner's lowest card is
                 // under the lead.
-                if (highCardForSuitPlayerRightOp.value < currentHighCardOp1.value)
+                if (partnerLowestCard.value < currentHighCardOp1.value)
                     return ValidCards.OrderBy(x => GetComplexValue(x)).FirstOrDefault();
 
                 return null;
             }
 
             // Discards when the partner's lowest card is under the other opponent's lowest.
-            if (highCardForSuitPlayerRightOp.value < highCardForSuitPlayerWrongOp.value)
+            if (partnerLowestCard.value < opponentLowestCard.value)
             {
                 return ValidCards.OrderBy(x => GetComplexValue(x)).FirstOrDefault();
             }

@@ -42,7 +42,7 @@ public class ComplexRuleSmartLeadDumpPartnership : AiPlayRule
 
                 // Either opponent having a higher lowest card is enough to make the card a
                 // candidate.
-                var card = ValidCards.Where(x => x.suit == kvp.Key && ((int)x.value < (int)minValueOp1 || (int)x.value < (int)minValueOp2))
+                var card = ValidCards.Where(x => x.suit == kvp.Key && (x.value < minValueOp1 || x.value < minValueOp2))
                     .OrderByDescending(x => x.value)
                     .FirstOrDefault();
                 if (card != null)

@@ -13,7 +13,7 @@ public class CardCollection<T> : IEnumerable<T>
     public Action<CardCollection<T>> onCollectionChanged;
 
     // For sorting
-    private static Comparison<T> c = (c1, c2) => { return c1.CompareTo(c2); };
+    private static Comparison<T> comparison = (c1, c2) => { return c1.CompareTo(c2); };
 
     public List<T> cards = new List<T>();
 
@@ -106,7 +106,7 @@ public class CardCollection<T> : IEnumerable<T>
 
     public void Order()
     {
-        cards.Sort(c);
+        cards.Sort(comparison);
     }
 
     public IEnumerator<T> GetEnumerator()

@@ -192,10 +192,10 @@ public class MonteCarloComplexEngine : MonoBehaviour
         // Players still to act after this one; 3 plays already in the trick gives 0.
         numberOfPlayers = 3 - game.currentTrick.plays.Count;
         cardsInTrick = new List<PlayableCard>();
-        for (int currentTrick = 0; currentTrick < game.currentTrick.plays.Count; currentTrick++)
+        for (int playIndex = 0; playIndex < game.currentTrick.plays.Count; playIndex++)
         {
-            validCards.Remove(game.currentTrick.plays[currentTrick].Card);
-            cardsInTrick.Add(game.currentTrick.plays[currentTrick].Card);
+            validCards.Remove(game.currentTrick.plays[playIndex].Card);
+            cardsInTrick.Add(game.currentTrick.plays[playIndex].Card);
         }
 
         // As the last player the trick is fully known, so one state decides; the highest card that

@@ -92,10 +92,10 @@ public class PlayableCard : Card, IComparable, IDeserializable
 		PlayableCard playableCard = (PlayableCard)c2;
 		// Suits order by enum position (Hearts, Clubs, Diamonds, Spades), then by rank with Ace
 		// highest.
-		int num = suit.CompareTo(playableCard.suit);
-		if (num != 0)
+		int suitOrder = suit.CompareTo(playableCard.suit);
+		if (suitOrder != 0)
 		{
-			return num;
+			return suitOrder;
 		}
 		return value.CompareTo(playableCard.value);
     }

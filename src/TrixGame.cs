@@ -132,9 +132,9 @@ public class TrixGame : Game<PlayableCard, TrixPlayer>
     }
 
     #region Default game creation
-    public TrixGame(ScoringType gameType)
+    public TrixGame(ScoringType scoringType)
     {
-        this.scoreType = gameType;
+        this.scoreType = scoringType;
 
         for (int i = 0; i < 4; ++i)
         {

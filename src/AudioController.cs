@@ -23,8 +23,8 @@ public class AudioController : Singleton<AudioController> {
         /// <summary>
         /// The argument means audio is enabled, so true unmutes and false mutes.
         /// </summary>
-        public void SetMute(bool m){
-            source.mute = !m;
+        public void SetMute(bool active){
+            source.mute = !active;
         }
         /// <summary>
         /// Unless playOver is set, a clip that is already playing is not restarted.

@@ -33,7 +33,7 @@ public class ComplexSubGameView : Singleton<ComplexSubGameView>
         eventHandler.onComplexTrickCleared += OnTrickCleared;
     }
 
-    void OnCardPlayed(TrixPlayer arg1, PlayableCard arg2, bool arg3)
+    void OnCardPlayed(TrixPlayer p, PlayableCard c, bool realPlay)
     {
         delay = 1.33f;
     }
@@ -87,7 +87,7 @@ public class ComplexSubGameView : Singleton<ComplexSubGameView>
         delay = 1f;
 	}
     
-	void OnTrickCleared(ComplexSubGame.Trick arg1)
+	void OnTrickCleared(ComplexSubGame.Trick trick)
     {
         delay = 3f;
     }

@@ -78,7 +78,7 @@ public class HeartsGameView : MonoBehaviour
         
     }
 
-    private void OnTrickCleared(HeartsGame.Trick arg1)
+    private void OnTrickCleared(HeartsGame.Trick trick)
     {
         // Longer than the 1.5 s wait plus the staggered moves in HeartsTrickView.
         delay = 4.0f;

@@ -32,11 +32,11 @@ public class KingdomSelectionView : BitStrap.Singleton<KingdomSelectionView>
     /// <summary>
     /// The warning only shows when the player choosing is not an online player.
     /// </summary>
-    private void VerifyAndShowWarning(TrixPlayer obj)
+    private void VerifyAndShowWarning(TrixPlayer player)
     {
-        var t = TrixGameView.Instance.PlayerToIndex(obj);
+        var index = TrixGameView.Instance.PlayerToIndex(player);
 
-        if (TrixGameView.Instance.players[t].playerType != TrixPlayerView.Type.Remote)
+        if (TrixGameView.Instance.players[index].playerType != TrixPlayerView.Type.Remote)
             selectionWarningText.gameObject.SetActive(true);
     }
 

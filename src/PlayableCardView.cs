@@ -65,7 +65,7 @@ public class PlayableCardView : CardView, IPointerClickHandler, IBeginDragHandle
     void Update()
     {
         // Stays false when there is no model, so a card without a model is never interactable.
-        bool tempInter = false;
+        bool interactable = false;
         // Visual Stuff
         if (model != null)
         {
@@ -84,7 +84,7 @@ public class PlayableCardView : CardView, IPointerClickHandler, IBeginDragHandle
                 if (model.playable)
                 {
                     cardImage.color = activeColor;
-                    tempInter = true;
+                    interactable = true;
                 }
                 
                 else
@@ -102,11 +102,11 @@ public class PlayableCardView : CardView, IPointerClickHandler, IBeginDragHandle
 
         // Writes only when the value changes, so the canvas group is toggled on a change and not
         // on every frame.
-        if (tempInter != button.interactable)
+        if (interactable != button.interactable)
         {
-            button.interactable = tempInter;
+            button.interactable = interactable;
 
-            if (tempInter)
+            if (interactable)
                 EnableCanvasGroup();
             else
                 DisableCanvasGroup();

@@ -194,7 +194,7 @@ public class TrixGameView : BitStrap.Singleton<TrixGameView> {
 			view = modelToView[card.ToString()];
 		}
 		else {
-			view = ((GameObject)Instantiate(cardPrefab.gameObject)).GetComponent<PlayableCardView>();
+			view = Instantiate(cardPrefab.gameObject).GetComponent<PlayableCardView>();
 			view.name = card.ToString();
 			modelToView[card.ToString()] = view;
 

@@ -41,7 +41,7 @@ public class TrixPlayer : Player, IDeserializable
 		hand.onCollectionChanged += UpdateHandCards;
 	}
 
-	private void UpdateHandCards(CardCollection<PlayableCard> obj)
+	private void UpdateHandCards(CardCollection<PlayableCard> collection)
 	{
 		handCards = hand.Select(pc => pc.id).ToList();
 	}

@@ -171,14 +171,14 @@ public class TrixUIView : BitStrap.Singleton<TrixUIView>
 
     }
 
-    void OnTrickCleared(ComplexSubGame.Trick obj)
+    void OnTrickCleared(ComplexSubGame.Trick trick)
     {
         if (game.scoreType == TrixGame.ScoringType.Solo)
         {
             for (int i = 0; i < 4; i++)
             {
                 TrixPlayer p = game.players[i];
-                scoreIndicator[TrixGameView.Instance.PlayerToIndex(p)].Show(obj.scores[i]);
+                scoreIndicator[TrixGameView.Instance.PlayerToIndex(p)].Show(trick.scores[i]);
             }
         }
         else
@@ -188,7 +188,7 @@ public class TrixUIView : BitStrap.Singleton<TrixUIView>
                 TrixPlayer p1 = game.players[i];
                 TrixPlayer p2 = game.players[i + 2];
 
-                int score = obj.scores[i] + obj.scores[i + 2];
+                int score = trick.scores[i] + trick.scores[i + 2];
                 scoreIndicator[TrixGameView.Instance.PlayerToIndex(p1)].Show(score);
                 scoreIndicator[TrixGameView.Instance.PlayerToIndex(p2)].Show(score);
             }
@@ -217,13 +217,13 @@ public class TrixUIView : BitStrap.Singleton<TrixUIView>
         }
     }
 
-    void OnTurnChanged(TrixPlayer obj)
+    void OnTurnChanged(TrixPlayer player)
     {
         foreach (PlayerFrame f in playerFrames)
         {
             f.SetTurnNotification(false);
         }
-        playerFrames[TrixGameView.Instance.PlayerToIndex(obj)].SetTurnNotification(true);
+        playerFrames[TrixGameView.Instance.PlayerToIndex(player)].SetTurnNotification(true);
     }
 
     public void Restart()

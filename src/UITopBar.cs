@@ -27,9 +27,9 @@ public class UITopBar : MonoBehaviour
         AudioController.onAudioStateChanged.Unregister(OnAudioStateChanged);
     }
 
-    private void OnAudioStateChanged(bool arg0)
+    private void OnAudioStateChanged(bool active)
     {
-        soundViewToggle.isOn = !arg0;
+        soundViewToggle.isOn = !active;
     }
 
     private void OnGameCreated(TrixEventHandler eh)

@@ -58,16 +58,16 @@ public class HeartsUIView : MonoBehaviour
         heartsBroken.gameObject.SetActive(true);
     }
 
-    private void OnTrickCleared(HeartsGame.Trick obj)
+    private void OnTrickCleared(HeartsGame.Trick trick)
     {
         // The trick's points pop up at the winner's seat.
-        scoreIndicator[obj.winner.playerIndex].Show(obj.TrickScore);
+        scoreIndicator[trick.winner.playerIndex].Show(trick.TrickScore);
     }
 
-    private void OnTurnChanged(HeartsPlayer obj)
+    private void OnTurnChanged(HeartsPlayer player)
     {
         foreach (GameObject g in turnIndicator) { g.SetActive(false); }
 
-        turnIndicator[obj.playerIndex].SetActive(true);
+        turnIndicator[player.playerIndex].SetActive(true);
     }
 }

@@ -87,7 +87,7 @@ public static partial class Commands
     /// <summary>Live root objects, in the order they were made.</summary>
     public static List<GameObject> Roots()
     {
-        return Engine.AllBehaviours<Transform>().Where(t => t.parent == null).Select(t => t.gameObject).ToList();
+        return Engine.AllComponents<Transform>().Where(t => t.parent == null).Select(t => t.gameObject).ToList();
     }
 
     /// <summary>

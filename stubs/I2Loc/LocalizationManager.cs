@@ -24,7 +24,7 @@ namespace I2.Loc
             set
             {
                 currentLanguage = value;
-                foreach (Localize l in Engine.AllBehaviours<Localize>())
+                foreach (Localize l in Engine.AllComponents<Localize>())
                 {
                     l.OnLocalize();
                 }

@@ -362,7 +362,7 @@ public static class PhotonNetwork
         if (serializeTimer >= 0.099f && room != null)
         {
             serializeTimer = 0f;
-            foreach (PhotonView view in Engine.AllBehaviours<PhotonView>())
+            foreach (PhotonView view in Engine.AllComponents<PhotonView>())
             {
                 view.Serialize(isMasterClient, masterClient);
             }

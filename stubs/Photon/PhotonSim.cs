@@ -89,7 +89,7 @@ public static class PhotonSim
                 Debug.LogWarning("PhotonSim.Rpc: no player " + senderName + " in the room");
                 return;
             }
-            foreach (PhotonView view in Engine.AllBehaviours<PhotonView>())
+            foreach (PhotonView view in Engine.AllComponents<PhotonView>())
             {
                 if (view != null && view.gameObject.activeInHierarchy)
                 {

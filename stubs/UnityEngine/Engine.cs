@@ -120,7 +120,7 @@ namespace UnityEngine
         }
 
         /// <summary>Live components of type T, inactive ones too (prefabs left out).</summary>
-        public static IEnumerable<T> AllBehaviours<T>()
+        public static IEnumerable<T> AllComponents<T>()
         {
             return Live<T>().ToList();
         }

@@ -153,7 +153,7 @@ namespace UnityEngine.UI
                 m_IsOn = value;
                 if (value && group != null)
                 {
-                    foreach (var other in Engine.AllBehaviours<Toggle>())
+                    foreach (var other in Engine.AllComponents<Toggle>())
                     {
                         if (other != this && other.group == group) other.isOn = false;
                     }
@@ -168,7 +168,7 @@ namespace UnityEngine.UI
         public IEnumerable<Toggle> ActiveToggles()
         {
             var on = new List<Toggle>();
-            foreach (var t in Engine.AllBehaviours<Toggle>())
+            foreach (var t in Engine.AllComponents<Toggle>())
             {
                 if (t.group == this && t.isOn && t.gameObject.activeInHierarchy) on.Add(t);
             }

@@ -9,7 +9,7 @@
 //   Windows nested in other windows are built the same way.
 // - When it wakes, a window hides unless opened already, runs Init() once (popups set their static
 //   _instance there) and is pinned as Singleton<its type>.Instance (SingletonUguiWindow<T>.instance
-//   reads the same), so lookups find it while closed. Its Start runs at scene load, as in the original
+//   reads the same), so lookups find it while closed. Its Start runs at scene load, as in the game's
 //   scenes (SettingsMenuWindow applies the saved language there).
 // - Windows switched by a WindowManager go in that manager's `windows` list; the manager sets their
 //   `manager`, runs their Init, and opens windows[0] when it wakes. Popups need no manager.

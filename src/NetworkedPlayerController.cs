@@ -195,8 +195,8 @@ public class NetworkedPlayerController : Singleton<NetworkedPlayerController>
         {
             if (string.IsNullOrEmpty(this.players[i]))
             {
-                var reserved = this.waitingList.All(x => x.slot != i);
-                if (reserved)
+                var unreserved = this.waitingList.All(x => x.slot != i);
+                if (unreserved)
                 {
                     return i;
                 }
@@ -342,14 +342,14 @@ public class NetworkedPlayerController : Singleton<NetworkedPlayerController>
     {
         Debug.Log("=============NAMES");
         Debug.Log(namesJson);
-        var seridata = JsonReader.Deserialize<CustomString[]>(namesJson);
+        var botNames = JsonReader.Deserialize<CustomString[]>(namesJson);
         this.defaultNames.Add((CustomString)(string.Empty));
         this.defaultNames.Add((CustomString)(string.Empty));
         this.defaultNames.Add((CustomString)(string.Empty));
         this.defaultNames.Add((CustomString)(string.Empty));
         for (int i = 0; i < 4; ++i)
         {
-            this.defaultNames[i].data = seridata[i].data;
+            this.defaultNames[i].data = botNames[i].data;
         }
     }
 

@@ -175,8 +175,7 @@ public class TrixNetworker : TrixEventHandler {
 
     if (PhotonNetwork.isMasterClient) {
         AnalyticsController.OnMultiplayerGameEnds(PhotonNetwork.room.playerCount);
-        bool rankedGame = IsRankedGame();
-        if (rankedGame) {
+        if (IsRankedGame()) {
             // ELO STUFF
             if (!IsLastPlayer()) {
                 ChangePlayersElo();
@@ -414,9 +413,9 @@ public class TrixNetworker : TrixEventHandler {
 
   private void Update() {
     if (game != null && events.Count > 0) {
-      GameEvent qe = events.Dequeue();
-      qe.Run(game);
-      Debug.Log("Playing event " + qe.GetType() + " " + qe.ToString());
+      GameEvent gameEvent = events.Dequeue();
+      gameEvent.Run(game);
+      Debug.Log("Playing event " + gameEvent.GetType() + " " + gameEvent.ToString());
     }
   }
 

@@ -20,9 +20,9 @@ public class ChatEntry : MonoBehaviour
         sender.color = color;
     }
 
-    public void Set(string s, string m, bool self)
+    public void Set(string senderId, string msg, bool self)
     {
-        this.originalSender = s;
+        this.originalSender = senderId;
         sender.text = string.Empty;
         
         if (self)
@@ -36,7 +36,7 @@ public class ChatEntry : MonoBehaviour
         {
             // Sender text stays empty until the lookup returns, and stays empty if it returns
             // null.
-            BcProfileCache<PlayerSummaryData>.FindProfile(s, x =>
+            BcProfileCache<PlayerSummaryData>.FindProfile(senderId, x =>
             {
                 if (x != null)
                 {
@@ -45,13 +45,13 @@ public class ChatEntry : MonoBehaviour
             });
         }
 
-        message.text = LocalizationHelper.TryFixArabic(m);
+        message.text = LocalizationHelper.TryFixArabic(msg);
     }
 
-    public void Set(string m)
+    public void Set(string msg)
     {
         sender.text = I2.Loc.LocalizationManager.GetTermTranslation("SERVER");
-        message.text = m;
+        message.text = msg;
     }
 
     public void AppendMessage(string msg)

@@ -109,8 +109,8 @@ public class LobbyRoomListEntry : MonoBehaviour
 
     this.playerCountText.text = string.Format("{0}/4", playerCount);
 
-    CustomString s = myRoomInfo.name.Split('|')[0];
-    nameText.text = s.String;
+    CustomString roomName = myRoomInfo.name.Split('|')[0];
+    nameText.text = roomName.String;
 
     bool playerInGame = playerIds != null && playerIds.Any(x => x == PhotonNetwork.playerName);
 

@@ -144,9 +144,9 @@ public class PlayerProfileWindow : BitStrap.Singleton<PlayerProfileWindow>
     /// <summary>
     /// A ranking of -1 means unranked and shows "---"; 12 shows "#12".
     /// </summary>
-    private static void SetRankingPosition(Text label, int x)
+    private static void SetRankingPosition(Text label, int ranking)
     {
-        label.text = x == -1 ? "---" : string.Format("#{0}", x);
+        label.text = ranking == -1 ? "---" : string.Format("#{0}", ranking);
     }
 
     private Sprite GetCountryFlag(string playerCountry)

@@ -62,18 +62,18 @@ public class BcUserEntity<T> where T:new(){
                         null,
                         -1,
                         delegate(string jsonData2, object cbObject2) {
-                            var response2 =  JsonReader.Deserialize<BcResponse<BcUserEntity<T>>>(jsonData2).data;
-                            response2.UpdateCachedJson();
-                            Callback.Trigger(callback, response2);
+                            var createdEntity =  JsonReader.Deserialize<BcResponse<BcUserEntity<T>>>(jsonData2).data;
+                            createdEntity.UpdateCachedJson();
+                            Callback.Trigger(callback, createdEntity);
                         }, 
                         delegate(int statusCode, int reasonCode, string jsonError, object cbObject2) {
-                            Callback.Trigger(callback, (BcUserEntity<T>)null);
+                            Callback.Trigger(callback, null);
                         },
                         null);
                 }
             }, 
             delegate(int statusCode, int reasonCode, string jsonError, object cbObject) {
-                Callback.Trigger(callback, (BcUserEntity<T>)null);
+                Callback.Trigger(callback, null);
             },
             null);
     }

@@ -26,10 +26,10 @@ namespace JsonFx.Json
 
     public static class JsonReader
     {
-        // Choice: an exception thrown inside an OnDeserialize callback is caught and logged (once per
+        // An exception thrown inside an OnDeserialize callback is caught and logged (once per
         // Deserialize call) and the rest of the graph is still read. ComplexSubGame.Trick.OnDeserialize
         // reads TrixGameView.Instance.game, which is null during the first TrixGame.RebuildGame;
-        // SetMainGame relinks every trick right after, so restore works without new checks in src/.
+        // SetMainGame relinks every trick right after, so a restored game is whole.
         [ThreadStatic] static bool callbackFailed;
 
         public static T Deserialize<T>(string value)
